@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class DayEventSysConfig
+{
+    public DayEventId sysId;
+    public string name;
+    public string desc;
+}

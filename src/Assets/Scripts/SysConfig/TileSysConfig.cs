@@ -1,0 +1,10 @@
+using System;
+
+
+[Serializable]
+public class TileSysConfig
+{
+    public int id;
+    public Terrain t;
+    public EvdeRoEvent g;
+}

@@ -26,6 +26,18 @@ public class GuideView : BaseView {
         });
     }
 
+    /// <summary>
+    /// 新手引导阶段 0:选择英雄 1:冒险 2:探索 3:进入战斗 4:战斗
+    /// </summary>
+    public static class GuideType {
+        public const int Guide_Explore = 2;
+    }
+
+    //选择英雄阶段
+    public static void NextStep() {
+        NextStep(0);
+    }
+
     public static void NextStep(int step, bool closeGuide = false) {
         if (DataManager.userData.GetGuide(step)) {
             DataManager.NextStep();

@@ -35,7 +35,7 @@ public class GButton_Magics : GButton
         string magicKind = "";
         for (int index = 0; index < magicSysConfig.kinds.Length; index++)
         {
-            MagicSysConfig.Kind kind = magicSysConfig.kinds[index];
+            MagicType kind = magicSysConfig.kinds[index];
             magicKind += kind.ToString()[0];
         }
         titleGTextField.text = UIManager.SetTextStyle_60_36(magicSysConfig.name, magicKind, color);

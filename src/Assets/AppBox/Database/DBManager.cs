@@ -66,6 +66,11 @@ public static class DBManager
     }
 
 
+    //单行表 id为1
+    public static T GetTable<T>(TableName tableName) where T : BaseTable, new()
+    {
+        return GetTable<T>(tableName, 1);
+    }
     public static T GetTable<T>(TableName tableName, int id) where T : BaseTable, new()
     {
        return GetTable<T>(tableName.ToString(), id);
@@ -134,6 +139,10 @@ public static class DBManager
         return t;
     }
 
+    public static string GetString(TableName tableName)
+    {
+        return GetString(tableName, 1);
+    }
     public static string GetString(TableName tableName, int id)
     {
         return GetString(tableName.ToString(), id);

@@ -120,6 +120,8 @@ public class TalentInfo
 [System.Serializable]
 public class DataTable : BaseTable
 {
+    //数据行id 按InitTables保存顺序
+    public const int user = 1, game = 2, total = 3;
     //最大战力
     public ObscuredInt maxPower;
     //主力最大战力

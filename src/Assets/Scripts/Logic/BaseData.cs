@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DG.Tweening;
 
 public class AIData : BaseData
 {
@@ -446,5 +447,25 @@ public class AIData : BaseData
                 return list[0];
             }
         }
+    }
+}
+
+/// <summary>
+/// 数据基类 Init时(重新)注册监听
+/// </summary>
+public class BaseData
+{
+    public virtual void Init()
+    {
+        RemoveListeners();
+        RegisterListeners();
+    }
+
+    protected virtual void RegisterListeners()
+    {
+    }
+
+    protected virtual void RemoveListeners()
+    {
     }
 }

@@ -34,7 +34,7 @@ public class ExchangeView : BaseView
 
     public override void SetData<T1>(T1 arg1)
     {
-        tileId = GetArgValue(arg1);
+        tileId = (int)GetArgValue(arg1);
     }
 
     private void OnEnable()

@@ -24,7 +24,7 @@ public class FightArrayView : BaseView
 
     public override void SetData<T1>(T1 arg1)
     {
-        tileId = GetArgValue(arg1);
+        tileId = (int)GetArgValue(arg1);
     }
 
     private void OnEnable()

@@ -73,8 +73,8 @@ public class FightView : BaseView
 
     public override void SetData<T1, T2>(T1 arg1, T2 arg2)
     {
-        newFight = GetArgValue(arg1);
-        useMagicId = GetArgValue(arg2);
+        newFight = (bool)GetArgValue(arg1);
+        useMagicId = (int)GetArgValue(arg2);
     }
 
     private void OnDisable()

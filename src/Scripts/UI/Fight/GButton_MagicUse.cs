@@ -1,4 +1,5 @@
 using FairyGUI;
+using FairyGUI.Utils;
 using System.Collections.Generic;
 
 /// <summary>

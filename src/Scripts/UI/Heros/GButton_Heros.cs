@@ -1,5 +1,6 @@
 using DG.Tweening;
 using FairyGUI;
+using FairyGUI.Utils;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;

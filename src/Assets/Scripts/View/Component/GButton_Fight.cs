@@ -128,7 +128,7 @@ public partial class GButton_Fight : GButton
 
         kindGTextField.text = soliderTable.kind.ToString()[0].ToString();
         string tag = DataManager.userData.GetSoliderTag(soliderInfo.tag);
-        string hex = (soliderInfo.camp == CAMP.RIGHT) ? "F22425" : "02E702";
+        string hex = (soliderInfo.camp == Camp.棋手2) ? "F22425" : "02E702";
         Vector2Int nhp = soliderInfo.GetNumHp();
         titleGTextField.text = UIManager.SetTextStyle_48_48(
             $"{nhp.x}[size=36]({nhp.y})[/size]",

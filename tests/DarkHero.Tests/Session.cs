@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+
+namespace DarkHero.Tests
+{
+    /// <summary>
+    /// One start of the game, as the Player runs it, in its own load context: the game's static state begins fresh
+    /// as in a new process, while the save folder can be shared between sessions (a restart).
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        class GameContext : AssemblyLoadContext
+        {
+            public GameContext() : base(true) { }
+            protected override Assembly Load(AssemblyName name)
+            {
+                string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return name.Name != "System.Private.CoreLib" && File.Exists(path) && !name.Name.StartsWith("xunit") ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+
+        readonly GameContext context = new GameContext();
+        readonly Type game;
+        public string DataPath { get; }
+        public string Output { get; private set; }
+
+        public Session(string dataPath = null, int seed = 1)
+        {
+            DataPath = dataPath ?? NewFolder();
+            game = context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Player.dll")).GetType("Player.Game");
+            Output = (string)game.GetMethod("Boot").Invoke(null, new object[] { DataPath, seed });
+        }
+
+        public static string NewFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "darkhero-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>Runs Player commands, one a line, and returns what they printed.</summary>
+        public string Run(params string[] lines)
+        {
+            string output = "";
+            foreach (string line in lines)
+                output += (string)game.GetMethod("Execute").Invoke(null, new object[] { line });
+            Output += output;
+            return output;
+        }
+
+        public string Screen() { return Run("screen"); }
+
+        public bool Quit { get { return (bool)game.GetField("quit").GetValue(null); } }
+
+        /// <summary>Finds a type of the game (or its stand-ins) in this session.</summary>
+        public Type GetType(string typeName)
+        {
+            foreach (var asm in context.Assemblies)
+            {
+                var type = asm.GetType(typeName);
+                if (type != null) return type;
+            }
+            throw new ArgumentException(typeName);
+        }
+
+        /// <summary>Calls a static method of the game in this session; typeArgs name the generic arguments, string arguments become enums where the parameter is one.</summary>
+        public object Call(string typeName, string method, string[] typeArgs, params object[] args)
+        {
+            foreach (var m in GetType(typeName).GetMethods(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (m.Name != method || m.GetParameters().Length != args.Length || m.GetGenericArguments().Length != typeArgs.Length) continue;
+                var mi = typeArgs.Length > 0 ? m.MakeGenericMethod(Array.ConvertAll(typeArgs, GetType)) : m;
+                var ps = mi.GetParameters();
+                for (int i = 0; i < args.Length; i++)
+                    if (ps[i].ParameterType.IsEnum && args[i] is string s) args[i] = Enum.Parse(ps[i].ParameterType, s);
+                return mi.Invoke(null, args);
+            }
+            throw new MissingMethodException(typeName, method);
+        }
+
+        public void Dispose() { context.Unload(); }
+    }
+}

@@ -327,7 +327,7 @@ public class DataManager
 
         List<HeroTable> heroTables = new List<HeroTable>();
         heroTables.Add(newHero);
-        EventCenter.Broadcast(GameEvent.HeroAdd, heroTables);
+        EventCenter.Broadcast(GameEvent.HerosChange, heroTables);
         EventCenter.Broadcast(GameEvent.UserTableChange, userTable);
     }
 
@@ -811,7 +811,7 @@ public class DataManager
         DBManager.Sava(mapGoOnTable);
         List<MapGoOnTable> MapGoOnTables = new List<MapGoOnTable>();
         MapGoOnTables.Add(mapGoOnTable);
-        EventCenter.Broadcast(GameEvent.MapGoOnAdd, MapGoOnTables);
+        EventCenter.Broadcast(GameEvent.MapGoOnChange, MapGoOnTables);
     }
 
     //继续开始旅程

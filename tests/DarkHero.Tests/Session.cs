@@ -29,6 +29,9 @@ namespace DarkHero.Tests
         public Session(string dataPath = null, int seed = 1)
         {
             DataPath = dataPath ?? NewFolder();
+            // the game server setting points at this machine (nothing listens there unless a test starts the server)
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DARKHERO_SERVER")))
+                Environment.SetEnvironmentVariable("DARKHERO_SERVER", "http://127.0.0.1:1");
             game = context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Player.dll")).GetType("Player.Game");
             Output = (string)game.GetMethod("Boot").Invoke(null, new object[] { DataPath, seed });
         }

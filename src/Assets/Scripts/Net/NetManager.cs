@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -39,6 +40,8 @@ public class NetManager : MonoSingleton<NetManager>
 
     //工作线程放入, 主线程取出
     private readonly ConcurrentQueue<Reply> replies = new ConcurrentQueue<Reply>();
+    //有回复放入时发出
+    private readonly ManualResetEventSlim replyArrived = new ManualResetEventSlim(false);
     //未收到回复的请求数
     private int pendingNum;
 
@@ -89,12 +92,6 @@ public class NetManager : MonoSingleton<NetManager>
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
         }
 
-        pendingNum++;
-        if (pendingNum == 1 && mOpenUICallBack != null)
-        {
-            mOpenUICallBack.Invoke();
-        }
-
         Task.Run(async () =>
         {
             Reply reply = new Reply { callBack = callBack };
@@ -117,14 +114,30 @@ public class NetManager : MonoSingleton<NetManager>
                 request.Dispose();
             }
             replies.Enqueue(reply);
+            replyArrived.Set();
         });
+
+        pendingNum++;
+        if (pendingNum == 1 && mOpenUICallBack != null)
+        {
+            mOpenUICallBack.Invoke();
+        }
     }
 
     /// <summary>
-    /// 主线程交回回复, 最后一个回复交回后关闭UI锁
+    /// 主线程交回回复(先交回, 再计数), 最后一个回复交回后关闭UI锁
     /// </summary>
     private void Update()
     {
+        //请求未回时, 这一帧最多等回复一帧的时长(真实时间): 帧循环跑得比真实时间快时(Player/测试), 游戏时间不会跑到网络前面
+        if (pendingNum > 0)
+        {
+            replyArrived.Reset();
+            if (replies.IsEmpty)
+            {
+                replyArrived.Wait(TimeSpan.FromSeconds(Math.Max(0f, Time.unscaledDeltaTime)));
+            }
+        }
         while (replies.TryDequeue(out Reply reply))
         {
             try

@@ -56,6 +56,8 @@ public class GuideView : BaseView {
     public override void SetData<T1>(T1 arg1) {
         xy = Vector2.zero;
         var msg = (string)GetArgValue(arg1);
+        //重启后首次创建时地图列表尚未赋值
+        if (targetGObject == null) targetGObject = allListGGraph;
         touchAreaGGraph.size = targetGObject.size;
 
         //是地图列表

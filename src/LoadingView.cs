@@ -42,8 +42,9 @@ public class LoadingView : BaseView
 
     private void OnDisable()
     {
-        if (mute)
+        if (mute || !isSetMute)
             return;
+        isSetMute = false;
         MonoSingleton<AudioManager>.Instance.SetMute(false, false);
     }
 }

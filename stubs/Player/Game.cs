@@ -153,6 +153,9 @@ namespace Player
             if (!obj.visible) return false;
             var mark = new StringBuilder();
             string text = obj is GComponent && !(obj is GButton) && !(obj is GLabel) ? "" : Plain(obj.text);
+            // a button/label shows its title children that are visible (a second "title" may carry the text)
+            if ((obj is GButton || obj is GLabel) && obj is GComponent tc && tc.GetChild("title") != null)
+                text = string.Join(" | ", System.Array.ConvertAll(System.Array.FindAll(tc.GetChildren(), c => c.name == "title" && c.visible && Plain(c.text).Length > 0), c => Plain(c.text)));
             if (obj.grayed) mark.Append(" (grayed)");
             if (!obj.touchable) mark.Append(" (locked)");
             var inner = new StringBuilder();
@@ -165,6 +168,14 @@ namespace Player
                     var c = children[i];
                     if ((obj is GButton || obj is GLabel) && c.name == "title") continue;
                     any |= Print(inner, c, obj is GList ? "[" + i + "]" : c.name, depth + 1);
+                }
+                // a list of blank markers (e.g. the battle's move/attack/stand squares): the indexes of the shown ones
+                var shown = new System.Collections.Generic.List<int>();
+                for (int i = 0; i < children.Length; i++) if (children[i].visible) shown.Add(i);
+                if (obj is GList && inner.Length == 0 && shown.Count > 0 && shown.Count < children.Length)
+                {
+                    text = "shown " + string.Join(" ", shown);
+                    any = true;
                 }
             }
             if (!any) return false;

@@ -36,7 +36,25 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
+                // as Unity: a null list, array, string or [Serializable] class field is written as an empty one
+                p.ValueProvider = new EmptyForNull(p.ValueProvider, p.PropertyType);
                 return p;
+            }
+
+            class EmptyForNull : IValueProvider
+            {
+                readonly IValueProvider inner;
+                readonly System.Type type;
+                public EmptyForNull(IValueProvider inner, System.Type type) { this.inner = inner; this.type = type; }
+                public void SetValue(object target, object value) { inner.SetValue(target, value); }
+                public object GetValue(object target)
+                {
+                    object value = inner.GetValue(target);
+                    if (value != null || type.IsValueType) return value;
+                    if (type == typeof(string)) return "";
+                    if (type.IsArray) return System.Array.CreateInstance(type.GetElementType(), 0);
+                    return type.GetConstructor(System.Type.EmptyTypes) != null ? System.Activator.CreateInstance(type) : null;
+                }
             }
 
             static bool Serializable(Type t)

@@ -139,5 +139,5 @@ public class MapTable : BaseTable
     /// <summary>
     /// 起始角色
     /// </summary>
-    public HeroTable hero;
+    public HeroTable hero = new HeroTable();
 }

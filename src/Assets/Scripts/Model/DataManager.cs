@@ -4253,6 +4253,7 @@ public class DataManager
                     if (roleTable == null)
                     {
                         roleTable = new RoleTable();
+                        roleTable.id = 2;
                         roleTable.hero = new HeroTable();
                     }
                     JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(mapTable.hero), roleTable.hero);

@@ -154,8 +154,9 @@ public class UIManager : MonoSingleton<UIManager>
                 else if (typeof(GObject).IsAssignableFrom(field.FieldType))
                 {
                     string suffix = GetTypeSuffix(field.Name);
+                    // 同名子对象取最后一个：按钮自带的 title 是第一个，titleGTextField 可绑定第二个 title
                     if (suffix != null)
-                        value = gcom.GetChild(field.Name.Substring(0, field.Name.Length - suffix.Length));
+                        value = Array.FindLast(gcom.GetChildren(), c => c.name == field.Name.Substring(0, field.Name.Length - suffix.Length));
                 }
                 if (value != null && field.FieldType.IsInstanceOfType(value))
                 {

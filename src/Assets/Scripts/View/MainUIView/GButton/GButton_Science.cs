@@ -156,6 +156,7 @@ public class GButton_Science : GButton
     public void BindReturn()
     {
         this.touchable = true;
+        this.titleGTextField.visible = true;
         this.titleGTextField.text = UIManager.SetTextStyle_60_36("返回", "英雄小屋", "D9C921", "FFFFFF", "", "FFFFFF", "", "FFFFFF");
         this.onClick.Add(OnReturn);
     }
@@ -169,6 +170,7 @@ public class GButton_Science : GButton
     public void BindGetDesc()
     {
         this.touchable = true;
+        this.titleGTextField.visible = true;
         this.titleGTextField.text = UIManager.SetTextStyle_60_36("说明", "如何获取", "D9C921", "FFFFFF", "", "FFFFFF", "", "FFFFFF");
         this.onClick.Add(OnGetDesc);
     }
@@ -183,6 +185,7 @@ public class GButton_Science : GButton
     public void BindUpScience()
     {
         this.touchable = true;
+        this.titleGTextField.visible = true;
         upScience = this;
 
         FreshCost();

@@ -160,6 +160,7 @@ namespace DarkHero.Tests
             Assert.Contains("[14]: 宝物 | 0级", screen);
             Assert.Contains("energy: 290", screen);
             Assert.Contains("Label_Popup: 请选择一项科技", screen);
+            Assert.Contains("1.能源在第31关开始出现", s.Run("click Science/science/28", "screen"));
             // 宝物 to its max level 3 (40+80+120), then once more
             s.Run("click Science/science/14", "click Science/science/29", "click Science/science/29", "click Science/science/29");
             screen = s.Run("click Science/science/29", "screen");

@@ -28,26 +28,33 @@ namespace DarkHero.Tests
             return m.Groups[1].Value;
         }
 
-        /// <summary>
-        /// Brings the run past gate 10 with the game's own DataManager.NextMap / ProbeTile (exploring every tile it can reach
-        /// but taverns and treasure houses) until a tile `name` opens its view when clicked; returns the tile index.
-        /// </summary>
-        static string Reach(Session s, string name, string title)
+        /// <summary>The next map, explored with the game's own DataManager.NextMap / ProbeTile on every tile it can reach but taverns and treasure houses.</summary>
+        static void Explore(Session s, bool probe = true)
         {
             var ud = s.GetType("DataManager").GetField("userData").GetValue(null);
             bool Is(string method, int tile) => (bool)ud.GetType().GetMethod(method).Invoke(ud, new object[] { tile });
+            s.Call("DataManager", "NextMap", new string[0]);
+            if (!probe) return;
+            for (int pass = 0; pass < 4; pass++)
+                for (int t = 0; t < 25; t++)
+                    if (!Is("IsExchange", t) && !Is("IsTreasureBox", t)) s.Call("DataManager", "ProbeTile", new string[0], t);
+            s.Run("wait 1", "click NewDay/close", "wait 0.3");
+        }
+
+        /// <summary>Explores maps (past gate 10 when `skip` is 9) until a tile `name` opens its view when clicked; returns the tile index.</summary>
+        static string Reach(Session s, string name, string title, int skip = 9)
+        {
             for (int map = 0; map < 30; map++)
             {
-                s.Call("DataManager", "NextMap", new string[0]);
-                if (map < 9) continue;
-                for (int pass = 0; pass < 4; pass++)
-                    for (int t = 0; t < 25; t++)
-                        if (!Is("IsExchange", t) && !Is("IsTreasureBox", t)) s.Call("DataManager", "ProbeTile", new string[0], t);
-                var m = Regex.Match(s.Run("wait 1", "click NewDay/close", "wait 0.3", "screen"), @"\[(\d+)\]: " + name + "\n");
+                Explore(s, map >= skip);
+                if (map < skip) continue;
+                var m = Regex.Match(s.Screen(), @"\[(\d+)\]: " + name + "\n");
                 if (m.Success && s.Run("click BigMap/tile/" + m.Groups[1].Value, "wait 1", "screen").Contains("title: " + title + "\n")) return m.Groups[1].Value;
             }
             throw new Xunit.Sdk.XunitException(name + " not reached");
         }
+
+        static int Gold(string screen) => int.Parse(Regex.Match(screen, @"gold: (\d+)").Groups[1].Value);
 
         [Fact]
         public void J15_PickTroopsAtContractTiles()
@@ -86,7 +93,7 @@ namespace DarkHero.Tests
             // a new type joins as a mercenary, an owned type grows; each costs what its offer says
             string newType = Item(screen, @"\d+ \| \S+ \| \d+铜钱\n(?!      race: 已上阵)");
             var offer = Regex.Match(screen, @"\[" + newType + @"\]: (\d+) \| (\S+) \| (\d+)铜钱");
-            int gold = int.Parse(Regex.Match(screen, @"gold: (\d+)").Groups[1].Value);
+            int gold = Gold(screen);
             Assert.Contains("[29]: 招募 | " + offer.Groups[3].Value + "铜钱", s.Run("click Exchange/exchange/" + newType, "wait 0.3", "screen"));
             screen = s.Run("click Exchange/exchange/29", "wait 1", "screen");
             Assert.Contains(offer.Groups[2].Value + "+" + offer.Groups[1].Value, screen);
@@ -99,7 +106,7 @@ namespace DarkHero.Tests
             Assert.DoesNotMatch(@"\[" + owned + @"\]: \d+ \| ", screen);
 
             // refresh: 1 jade or 10000 gold gives five new offers
-            gold = int.Parse(Regex.Match(screen, @"gold: (\d+)").Groups[1].Value);
+            gold = Gold(screen);
             screen = s.Run("click Exchange/exchange/28", "wait 0.3", "screen");
             Assert.Contains("select1: 玉石 | 1玉石", screen);
             Assert.Contains("select2: 铜钱 | 10000铜钱", screen);
@@ -144,6 +151,17 @@ namespace DarkHero.Tests
             screen = s.Run("click Boxs/box/25", "wait 1", "click BigMap/tile/" + tile, "wait 0.3", "screen");
             Assert.Contains("Label_Popup: 藏宝阁的大门紧紧地关闭着", screen);
             Assert.DoesNotContain("\nBoxs\n", screen);
+
+            // the next treasure house: free again, the second box for 1 jade
+            Reach(s, "藏宝阁", "藏宝阁", 0);
+            string box = Item(s.Screen(), @"宝箱\(\d+\)\n");
+            Assert.Contains("免费开启", s.Run("click Boxs/box/" + box, "wait 0.3", "screen"));
+            s.Run("click Button_ConfirmWindow2", "wait 1");
+            box = Item(s.Screen(), @"宝箱\(\d+\)\n");
+            s.Run("click Boxs/box/" + box, "wait 0.3");
+            screen = s.Run("click Component_Select2Window/select1", "wait 1", "screen");
+            Assert.Contains("Label_Popup_Probe: 打开宝箱(" + (int.Parse(box) + 1) + ")", screen);
+            Assert.Contains("Label_Popup: 你已经打开两个宝箱了 | 下次有缘再来吧", s.Run("click Boxs/box/" + Item(screen, @"宝箱\(\d+\)\n"), "wait 0.3", "screen"));
         }
 
         [Fact]
@@ -188,7 +206,7 @@ namespace DarkHero.Tests
             for (int level = 2; level <= 10; level++)
             {
                 string price = Regex.Match(screen, @"\[29\]: 升级 \| (\d+)铜钱").Groups[1].Value;
-                int gold = int.Parse(Regex.Match(screen, @"gold: (\d+)").Groups[1].Value);
+                int gold = Gold(screen);
                 screen = s.Run("click Solider/property/29", "wait 0.6", "screen");
                 Assert.Contains("Label_Popup: 民兵已升级至" + level + "级", screen);
                 Assert.Contains("gold: " + (gold - int.Parse(price)), screen);
@@ -237,25 +255,46 @@ namespace DarkHero.Tests
             Assert.Contains("Label_Popup: 铜钱不足!", screen);
             Assert.Contains("gold: 5000", screen);
             Assert.Equal(militia, Count(screen, "民兵"));
+
+            // richer after exploring a few maps: the draw for 100000 gold
+            s.Run("click Hero/solider/25", "wait 1");
+            for (int i = 0; i < 20 && Gold(s.Screen()) < 100000; i++) Explore(s);
+            screen = s.Run("click BigMap/tile/29", "wait 1", "screen");
+            if (screen.Contains("\nTalentGet\n")) screen = s.Run("click TalentGet/talent/27", "wait 1", "screen");
+            int gold = Gold(screen);
+            militia = Count(screen, "民兵");
+            screen = s.Run("click Hero/solider/29", "wait 0.3", "click Component_Select2Window/select2", "wait 1", "screen");
+            Assert.Contains("gold: " + (gold - 100000), screen);
+            foreach (Match m in Regex.Matches(Regex.Match(screen, "Label_Popup_Probe: 玉石10连抽(.*)").Value, @"民兵\+(\d+)")) militia += int.Parse(m.Groups[1].Value);
+            Assert.Equal(militia, Count(screen, "民兵"));
         }
 
         [Fact]
         public void J21_RefillMana()
         {
             using var s = CustomRun();
-            // 知识 raises the maximum (10 per point): learn it, leaving the mana below the maximum
-            string screen = s.Run("click BigMap/tile/29", "wait 1", "screen");
-            for (int i = 0; i < 40 && !Regex.IsMatch(screen, @"\]: 知识 \| 初级"); i++)
-                screen = s.Run("click TalentGet/talent/28", "wait 0.3", "click Component_Select2Window/select1", "wait 1", "screen");
-            screen = s.Run("click TalentGet/talent/" + Item(screen, @"知识 \| 初级"), "wait 0.3", "click TalentGet/talent/29", "wait 1", "screen");
-            Assert.Contains("[5]: 法力值 | 10/30(1)", screen);
-
-            screen = s.Run("click Hero/solider/5", "wait 0.3", "screen");
+            // 知识 raises the maximum (10 per point): learning it leaves the mana below the maximum
+            string LearnKnowledge()
+            {
+                string scr = s.Run("click BigMap/tile/29", "wait 1", "screen");
+                for (int i = 0; i < 40 && !Regex.IsMatch(scr, @"\]: 知识 \| 初级"); i++)
+                    scr = s.Run("click TalentGet/talent/28", "wait 0.3", "click Component_Select2Window/select1", "wait 1", "screen");
+                return s.Run("click TalentGet/talent/" + Item(scr, @"知识 \| 初级"), "wait 0.3", "click TalentGet/talent/29", "wait 1", "screen");
+            }
+            Assert.Contains("[5]: 法力值 | 10/30(1)", LearnKnowledge());
+            string screen = s.Run("click Hero/solider/5", "wait 0.3", "screen");
             Assert.Contains("Component_Select2Window\n  title: 恢复20点法力值", screen);
             Assert.Contains("select1: 玉石 | (消耗1个)", screen);
             Assert.Contains("select2: 广告 | 观看视频 | 免费回复", screen);
             Assert.Contains("[5]: 法力值 | 30/30(1)", s.Run("click Component_Select2Window/select2", "wait 1", "screen"));
             Assert.Contains("Label_Popup: 法力值已满无需恢复!", s.Run("click Hero/solider/5", "wait 0.3", "screen"));
+
+            // another custom hero, refilled for jade
+            s.Run("click Hero/solider/25", "wait 1", "click BigMap/tile/25", "wait 0.3", "click Button_ConfirmWindow", "wait 2", "click ReportData/close", "wait 1",
+                "click Heros/hero/6", "wait 1", "type InputName/text 阿二", "click InputName/get", "wait 3");
+            Assert.Contains("[5]: 法力值 | 10/30(1)", LearnKnowledge());
+            s.Run("click Hero/solider/5", "wait 0.3");
+            Assert.Contains("[5]: 法力值 | 30/30(1)", s.Run("click Component_Select2Window/select1", "wait 1", "screen"));
         }
     }
 }

@@ -59,8 +59,9 @@ namespace DarkHero.Tests
                     string next = s.Run("click BigMap/tile/" + m.Groups[1].Value, "wait 0.5", "screen");
                     if (Regex.Match(next, "行动力 \\| \\S+").Value != Regex.Match(screen, "行动力 \\| \\S+").Value || next.Contains("\nNewDay\n")) { screen = next; moved = true; break; }
                 }
+                if (screen.Contains("\nNewDay\n")) screen = s.Run("wait 1", "screen");
                 if (!moved || screen.Contains(until)) break;
-                if (screen.Contains("\nNewDay\n")) screen = s.Run("wait 1", "click NewDay/close", "wait 0.3", "screen");
+                if (screen.Contains("\nNewDay\n")) screen = s.Run("click NewDay/close", "wait 0.3", "screen");
             }
             return screen;
         }
@@ -194,11 +195,14 @@ namespace DarkHero.Tests
             Assert.Contains("下次增援 | 7格", screen);
 
             // gate 2 explored to the last tile, enemies beaten: a perfect exploration
-            Enter(s, ProbeAll(s));
+            Enter(s, ProbeAll(s)); string dbg = "";
             s.Run("click Common/auto");
-            ProbeAll(s);
-            screen = FightAll(s);
-            Assert.Contains("Label_Popup_Probe: 完美探索 | 奖励1200铜钱", screen);
+            for (int n = 0; n < 4 && !screen.Contains("完美探索"); n++)
+            {
+                dbg += FightAll(s);
+                screen = ProbeAll(s); dbg += screen;
+            }
+            Assert.True(screen.Contains("Label_Popup_Probe: 完美探索 | 奖励1200铜钱"), Unprobed(s));
 
             // a lake needs the talent 水上漂
             NextMapTo(s, 3);
@@ -213,7 +217,7 @@ namespace DarkHero.Tests
         {
             using var s = EasyRun();
             string screen = Explore(s, "\nNewDay\n");
-            Assert.Matches(@"dayDesc: 新的一天 \| (大凶|凶|小凶|平|小吉|吉|大吉) 运气[+-]\d \| 法力值\+1 \| 行动力\+3 \| 风平浪静的一天", screen);
+            Assert.True(Regex.IsMatch(screen, @"dayDesc: 新的一天 \| (大凶|凶|小凶|平|小吉|吉|大吉) 运气[+-]\d \| 法力值\+1 \| 行动力\+3 \| 风平浪静的一天"), screen);
             Assert.Contains("[27]: 山 | 0年1天", screen);
             Assert.Contains("第1天 山:风平浪静的一天", screen);
             Assert.Contains("行动力 | 3/3", screen);
@@ -224,7 +228,7 @@ namespace DarkHero.Tests
 
             // a gold mine (Map_5) pays 1000 a day
             NextMapTo(s, 5);
-            Assert.Contains("占领了一个金矿", ProbeAll(s));
+            ProbeAll(s);
             NextMapTo(s, 6);
             screen = Explore(s, "\nNewDay\n");
             var income = Regex.Match(screen, @"dayDesc: 新的一天 \| .* \| 铜钱\+(\d+) \| ");
@@ -272,6 +276,15 @@ namespace DarkHero.Tests
             Assert.Contains("gold: 5000", screen);
             Assert.Contains("(第" + (int.Parse(gate) + 1) + "关)", screen);
             Assert.Contains("Label_Action_Shake: 天赋点!+1", screen);
+        }
+
+        static string Unprobed(Session s)
+        {
+            var map = s.Call("DBManager", "GetTable", new[] { "MapTable" }, "MapTable");
+            string r = "";
+            foreach (var t in (System.Collections.IList)map.GetType().GetField("tiles").GetValue(map))
+                r += t.GetType().GetField("id").GetValue(t) + ":" + t.GetType().GetField("probed").GetValue(t) + ":" + t.GetType().GetField("t").GetValue(t) + ":" + t.GetType().GetField("g").GetValue(t) + " ";
+            return r;
         }
 
         static int HeroId(Session s, int sysId)

@@ -41,15 +41,16 @@ namespace DarkHero.Tests
             s.Run("wait 1", "click NewDay/close", "wait 0.3");
         }
 
-        /// <summary>Explores maps (past gate 10 when `skip` is 9) until a tile `name` opens its view when clicked; returns the tile index.</summary>
-        static string Reach(Session s, string name, string title, int skip = 9)
+        /// <summary>Explores maps (past gate 10 when `skip` is 9) until, with at least `gold`, a tile `name` opens its view when clicked; returns the tile index.</summary>
+        static string Reach(Session s, string name, string title, int skip = 9, int gold = 0)
         {
             for (int map = 0; map < 30; map++)
             {
                 Explore(s, map >= skip);
                 if (map < skip) continue;
-                var m = Regex.Match(s.Screen(), @"\[(\d+)\]: " + name + "\n");
-                if (m.Success && s.Run("click BigMap/tile/" + m.Groups[1].Value, "wait 1", "screen").Contains("title: " + title + "\n")) return m.Groups[1].Value;
+                string screen = s.Screen();
+                var m = Regex.Match(screen, @"\[(\d+)\]: " + name + "\n");
+                if (m.Success && Gold(screen) >= gold && s.Run("click BigMap/tile/" + m.Groups[1].Value, "wait 1", "screen").Contains("title: " + title + "\n")) return m.Groups[1].Value;
             }
             throw new Xunit.Sdk.XunitException(name + " not reached");
         }
@@ -85,7 +86,7 @@ namespace DarkHero.Tests
         public void J16_HireMercenariesAndRefreshTheTavern()
         {
             using var s = EasyRun();
-            Reach(s, "酒馆", "酒楼");
+            Reach(s, "酒馆", "酒楼", gold: 100000);
             string screen = s.Screen();
             Assert.Contains("title: 酒楼", screen);
             Assert.Contains("Label_Popup: 请选择一个游侠", s.Run("click Exchange/exchange/29", "wait 0.3", "screen"));
@@ -195,7 +196,7 @@ namespace DarkHero.Tests
         public void J19_UpgradeSoldiersAndDismissAMercenary()
         {
             using var s = EasyRun();
-            Reach(s, "酒馆", "酒楼");
+            Reach(s, "酒馆", "酒楼", gold: 100000);
             string screen = s.Run("click Exchange/exchange/" + Item(s.Screen(), @"\d+ \| \S+ \| \d+铜钱\n(?!      race: 已上阵)"), "wait 0.3", "click Exchange/exchange/29", "wait 1",
                 "click Exchange/exchange/25", "wait 1", "click BigMap/tile/29", "wait 1", "screen");
             if (screen.Contains("\nTalentGet\n")) screen = s.Run("click TalentGet/talent/27", "wait 1", "screen");

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -10,9 +9,9 @@ namespace DarkHero.Tests
     {
         static readonly string[] none = new string[0];
 
-        static Session EasyRun(Session s = null)
+        static Session EasyRun()
         {
-            s = s ?? new Session();
+            var s = new Session();
             s.Run("click Login/enter", "wait 2", "click Heros/hero/0", "wait 1", "click Hero/solider/29", "wait 3");
             return s;
         }
@@ -37,7 +36,7 @@ namespace DarkHero.Tests
             for (int pass = 0; pass < 5; pass++)
                 for (int t = 0; t < 25; t++)
                     if (!Is(s, "IsExchange", t) && !Is(s, "IsTreasureBox", t) && !Is(s, "IsRebirth", t)) s.Call("DataManager", "ProbeTile", none, t);
-            return s.Run("wait 1", "click NewDay/close", "wait 0.5", "screen");
+            return s.Run("wait 1", "screen", "click NewDay/close", "wait 0.5");
         }
 
         static void NextMapTo(Session s, int gate)
@@ -50,18 +49,23 @@ namespace DarkHero.Tests
         static string Explore(Session s, string until)
         {
             string screen = s.Screen();
-            for (int n = 0; n < 60 && !screen.Contains(until); n++)
+            for (int n = 0; n < 60; n++)
             {
+                if (screen.Contains("\nNewDay\n"))
+                {
+                    screen = s.Run("wait 1", "screen");
+                    if (screen.Contains(until)) break;
+                    screen = s.Run("click NewDay/close", "wait 0.3", "screen");
+                }
+                if (screen.Contains(until)) break;
                 bool moved = false;
                 foreach (Match m in Regex.Matches(screen, @"^    \[(\d+)\]: (\S+)$", RegexOptions.Multiline))
                 {
-                    if (int.Parse(m.Groups[1].Value) > 24 || m.Groups[2].Value == "入口" || m.Groups[2].Value == "轮回门") continue;
+                    if (int.Parse(m.Groups[1].Value) > 24 || Regex.IsMatch(m.Groups[2].Value, "入口|轮回门|酒馆|藏宝阁|铜山")) continue;
                     string next = s.Run("click BigMap/tile/" + m.Groups[1].Value, "wait 0.5", "screen");
                     if (Regex.Match(next, "行动力 \\| \\S+").Value != Regex.Match(screen, "行动力 \\| \\S+").Value || next.Contains("\nNewDay\n")) { screen = next; moved = true; break; }
                 }
-                if (screen.Contains("\nNewDay\n")) screen = s.Run("wait 1", "screen");
-                if (!moved || screen.Contains(until)) break;
-                if (screen.Contains("\nNewDay\n")) screen = s.Run("click NewDay/close", "wait 0.3", "screen");
+                if (!moved) break;
             }
             return screen;
         }
@@ -195,14 +199,14 @@ namespace DarkHero.Tests
             Assert.Contains("下次增援 | 7格", screen);
 
             // gate 2 explored to the last tile, enemies beaten: a perfect exploration
-            Enter(s, ProbeAll(s)); string dbg = "";
+            screen = Enter(s, ProbeAll(s));
             s.Run("click Common/auto");
             for (int n = 0; n < 4 && !screen.Contains("完美探索"); n++)
             {
-                dbg += FightAll(s);
-                screen = ProbeAll(s); dbg += screen;
+                FightAll(s);
+                screen = ProbeAll(s);
             }
-            Assert.True(screen.Contains("Label_Popup_Probe: 完美探索 | 奖励1200铜钱"), Unprobed(s));
+            Assert.Matches(@"Label_Popup_Probe: (.* \| )?完美探索 \| 奖励1200铜钱\n", screen);
 
             // a lake needs the talent 水上漂
             NextMapTo(s, 3);
@@ -225,10 +229,17 @@ namespace DarkHero.Tests
             Assert.DoesNotContain("\nNewDay\n", s.Screen());
             screen = Explore(s, "第2天 山");
             Assert.Contains("[27]: 山 | 0年2天", screen);
+            s.Run("click NewDay/close", "wait 0.3");
 
             // a gold mine (Map_5) pays 1000 a day
             NextMapTo(s, 5);
-            ProbeAll(s);
+            s.Run("click Common/auto");
+            for (int n = 0; n < 4 && !screen.Contains("占领了一个金矿"); n++)
+            {
+                screen = ProbeAll(s);
+                FightAll(s);
+            }
+            Assert.Contains("每日可获得1000铜钱", screen);
             NextMapTo(s, 6);
             screen = Explore(s, "\nNewDay\n");
             var income = Regex.Match(screen, @"dayDesc: 新的一天 \| .* \| 铜钱\+(\d+) \| ");
@@ -247,7 +258,7 @@ namespace DarkHero.Tests
             Assert.Contains("title: 铁壁城 | (第10关)", s.Screen());
             screen = Enter(s, ProbeAll(s));
             Assert.Matches(@"title: \S+ \| \(第11关\)", screen);
-            Assert.DoesNotContain("铁壁城", screen.Substring(0, screen.IndexOf("BigMap")));
+            Assert.DoesNotContain("title: 铁壁城", screen);
 
             NextMapTo(s, 29);
             screen = Enter(s, ProbeAll(s));
@@ -259,32 +270,22 @@ namespace DarkHero.Tests
         public void J14_RebirthThroughTheGateOfMap510()
         {
             using var s = EasyRun();
-            for (int run = 0; run < 20 && !(bool)Is2(s, "轮回台"); run++)
+            // Map_510 is one of the ten drawn for gates 26-29: new runs until it comes up
+            for (int run = 0; run < 20 && !OnMap(s, "轮回台"); run++)
             {
                 if (run > 0) s.Call("DataManager", "PlayGame", none, HeroId(s, 101), false, "", false);
-                while (!(bool)Is2(s, "轮回台") && (int)s.Call("DataManager", "GetRoundGate", none, new object[] { null }) < 29) s.Call("DataManager", "NextMap", none);
+                while (!OnMap(s, "轮回台") && (int)s.Call("DataManager", "GetRoundGate", none, new object[] { null }) < 29) s.Call("DataManager", "NextMap", none);
             }
-            s.Run("wait 0.5");
-            string screen = Explore(s, "]: 轮回门\n");
-            for (int n = 0; n < 5 && !Regex.IsMatch(screen, @"\]: 轮回门\n") ; n++) screen = ProbeAll(s);
+            string screen = ProbeAll(s);
             string gate = Regex.Match(screen, @"title: 轮回台 \| \(第(\d+)关\)").Groups[1].Value;
-            Assert.NotEqual("", gate);
-            Assert.Contains("Button_ConfirmWindow: 轮回重生 | 重头开始", s.Run("click BigMap/tile/" + Item(screen, "轮回门$"), "wait 0.3", "screen"));
+            Assert.True(gate != "", screen);
+            Assert.Contains("Button_ConfirmWindow: 轮回重生 | 重头开始", s.Run("click BigMap/tile/" + Item(screen, "轮回门\n"), "wait 0.3", "screen"));
             screen = s.Run("click Button_ConfirmWindow", "wait 3", "screen");
             Assert.Contains("你坠入了轮回门,一阵天旋地转,", screen);
             Assert.Matches(@"继承\d+点知识", screen);
             Assert.Contains("gold: 5000", screen);
             Assert.Contains("(第" + (int.Parse(gate) + 1) + "关)", screen);
             Assert.Contains("Label_Action_Shake: 天赋点!+1", screen);
-        }
-
-        static string Unprobed(Session s)
-        {
-            var map = s.Call("DBManager", "GetTable", new[] { "MapTable" }, "MapTable");
-            string r = "";
-            foreach (var t in (System.Collections.IList)map.GetType().GetField("tiles").GetValue(map))
-                r += t.GetType().GetField("id").GetValue(t) + ":" + t.GetType().GetField("probed").GetValue(t) + ":" + t.GetType().GetField("t").GetValue(t) + ":" + t.GetType().GetField("g").GetValue(t) + " ";
-            return r;
         }
 
         static int HeroId(Session s, int sysId)
@@ -294,7 +295,7 @@ namespace DarkHero.Tests
             return (int)hero.GetType().GetField("id").GetValue(hero);
         }
 
-        static object Is2(Session s, string name)
+        static bool OnMap(Session s, string name)
         {
             var map = s.Call("DBManager", "GetTable", new[] { "MapTable" }, "MapTable");
             return (string)map.GetType().GetField("name").GetValue(map) == name;
@@ -338,7 +339,7 @@ namespace DarkHero.Tests
                 s.Run("wait 25");
                 folder = s.DataPath;
             }
-            Assert.Contains("\"gametime\": 20", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.json")).Replace("\":20", "\": 20"));
+            Assert.Contains("\"gametime\": 20", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.json")));
             using var again = new Session(folder);
             again.Run("click Login/enter", "wait 2", "wait 15");
             Assert.Matches(@"游戏时长 \| 00:00:3\d", EndJourney(again));
@@ -360,6 +361,7 @@ namespace DarkHero.Tests
                 Assert.Contains("title: 青石村 | (第1关)", screen);
                 Assert.Contains(gold, screen);
                 Assert.Contains("行动力 | 2/3", screen);
+                Assert.Contains("Label_Popup_Probe: 探索说明", screen);   // the tutorial step of the map comes back too
                 // leave in the middle of a battle
                 ProbeAll(again);
                 screen = again.Screen();

@@ -129,13 +129,13 @@ public class NetManager : MonoSingleton<NetManager>
     /// </summary>
     private void Update()
     {
-        //请求未回时, 这一帧最多等回复一帧的时长(真实时间): 帧循环跑得比真实时间快时(Player/测试), 游戏时间不会跑到网络前面
+        //请求未回时, 这一帧最多等回复半秒(真实时间): 帧循环跑得比真实时间快时(Player/测试), 游戏时间不会跑到网络前面
         if (pendingNum > 0)
         {
             replyArrived.Reset();
             if (replies.IsEmpty)
             {
-                replyArrived.Wait(TimeSpan.FromSeconds(Math.Max(0f, Time.unscaledDeltaTime)));
+                replyArrived.Wait(TimeSpan.FromSeconds(0.5f));
             }
         }
         while (replies.TryDequeue(out Reply reply))

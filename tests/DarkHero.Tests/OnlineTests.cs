@@ -79,7 +79,7 @@ namespace DarkHero.Tests
         {
             using (var other = HardRunEnded("赵六", false))
                 other.Run("click Heros/hero/27", "wait 1");
-            using var s = new Session();
+            using var s = new Session(seed: 2);   // another player: the uid comes from the time and the random seed
             string screen = s.Run("click Login/enter", "wait 2", "click Heros/hero/27", "wait 1", "click Rank/rank/3", "wait 1", "screen");
             Assert.Contains("title: 探索格数单局", screen);
             Assert.Contains("rank: 1\n      playerName: 玩家10001\n", screen);

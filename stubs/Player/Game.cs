@@ -107,6 +107,12 @@ namespace Player
             }
             if (found == null) { refusal = "no such object: " + path; return null; }
             if (!GRoot.inst.touchable) refusal = "refused: the screen is locked";
+            // a full-screen blocking view on top (the ban, the loading lock: sortingOrder 200) takes every touch below it
+            var own = found;
+            while (own.parent != null && own.parent != GRoot.inst) own = own.parent;
+            var tops = GRoot.inst.GetChildren();
+            for (int i = System.Array.IndexOf(tops, own) + 1; i < tops.Length && refusal == null; i++)
+                if (tops[i].visible && tops[i].sortingOrder >= 200) refusal = "refused: covered by " + tops[i].name;
             for (var o = found; o != null && refusal == null; o = o.parent)
             {
                 if (!o.visible) refusal = "refused: " + (o.name ?? path) + " is hidden";

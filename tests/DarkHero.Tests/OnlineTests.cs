@@ -38,6 +38,7 @@ namespace DarkHero.Tests
             screen = again.Run("click Login/enter", "wait 2", "screen");
             Assert.Equal(1, server.RoleCount);   // the saved account logs in again
             Assert.Contains("Disable\n  info: 账号信息 | 角色名称: 玩家10001 | 角色ID: 10001", screen);
+            Assert.Contains("refused: covered by Disable", again.Run("click Heros/hero/0"));
         }
 
         // a hard run: a contract troop, one talent if asked (the best power is then recorded), ended; back in the hut

@@ -81,6 +81,7 @@ namespace Player
         {
             for (int i = 0; i < n && !quit; i++)
             {
+                WaitForServer();
                 try { FrameLoop.Step(FrameTime); }
                 catch (Exception e)
                 {
@@ -88,6 +89,14 @@ namespace Player
                     UnityEngine.Debug.LogException(e);
                 }
             }
+        }
+
+        /// <summary>Frames run faster than real time: while a request to the game server is out, wait (at most half a second a frame) for its reply, so game time does not run ahead of the network.</summary>
+        static void WaitForServer()
+        {
+            var net = GameObject.Find("NetManager")?.GetComponent<NetManager>();
+            var until = DateTime.UtcNow.AddSeconds(0.5);
+            while (net != null && net.IsBusy() && !net.HasReply() && DateTime.UtcNow < until) System.Threading.Thread.Sleep(1);
         }
 
         static GObject Find(string path, out string refusal)

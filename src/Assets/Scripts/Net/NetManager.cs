@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -40,8 +39,6 @@ public class NetManager : MonoSingleton<NetManager>
 
     //工作线程放入, 主线程取出
     private readonly ConcurrentQueue<Reply> replies = new ConcurrentQueue<Reply>();
-    //有回复放入时发出
-    private readonly ManualResetEventSlim replyArrived = new ManualResetEventSlim(false);
     //未收到回复的请求数
     private int pendingNum;
 
@@ -76,6 +73,14 @@ public class NetManager : MonoSingleton<NetManager>
     public bool IsBusy()
     {
         return pendingNum > 0;
+    }
+
+    /// <summary>
+    /// 是否有回复等待主线程交回
+    /// </summary>
+    public bool HasReply()
+    {
+        return !replies.IsEmpty;
     }
 
     /// <summary>
@@ -114,7 +119,6 @@ public class NetManager : MonoSingleton<NetManager>
                 request.Dispose();
             }
             replies.Enqueue(reply);
-            replyArrived.Set();
         });
 
         pendingNum++;
@@ -129,15 +133,6 @@ public class NetManager : MonoSingleton<NetManager>
     /// </summary>
     private void Update()
     {
-        //请求未回时, 这一帧最多等回复半秒(真实时间): 帧循环跑得比真实时间快时(Player/测试), 游戏时间不会跑到网络前面
-        if (pendingNum > 0)
-        {
-            replyArrived.Reset();
-            if (replies.IsEmpty)
-            {
-                replyArrived.Wait(TimeSpan.FromSeconds(0.5f));
-            }
-        }
         while (replies.TryDequeue(out Reply reply))
         {
             try

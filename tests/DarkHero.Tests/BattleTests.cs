@@ -5,6 +5,8 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
+    using static Session;
+
     /// <summary>Battles (J22–J27) and the damage, retaliation and morale rules of UserData they rest on.</summary>
     public class BattleTests
     {
@@ -13,25 +15,7 @@ namespace DarkHero.Tests
         const string Start = ToFight + "|click FightArray/solider/29|wait 3";
         const string Auto = "click Common/speed|click Common/speed|click Common/auto";
 
-        static Session Run()
-        {
-            var s = new Session(null, 1);
-            s.Run("click Login/enter", "wait 2", "click Heros/hero/0", "wait 1", "click Hero/solider/29", "wait 3");
-            return s;
-        }
-
         static string Do(Session s, string commands) { return s.Run(commands.Split('|')); }
-        static object Table(Session s, string name) { return s.Call("DBManager", "GetTable", new[] { name }, name); }
-        static void Save(Session s, object table) { s.Call("DBManager", "Sava", new[] { table.GetType().Name }, table); }
-        static object Get(object o, string field) { return o.GetType().GetField(field).GetValue(o); }
-
-        static void Set(object o, string field, object value)
-        {
-            var f = o.GetType().GetField(field);
-            if (f.FieldType.IsEnum) value = Enum.Parse(f.FieldType, (string)value);
-            else if (f.FieldType.Name == "ObscuredInt") value = f.FieldType.GetMethod("op_Implicit", new[] { typeof(int) }).Invoke(null, new[] { value });
-            f.SetValue(o, value);
-        }
 
         static object Invoke(object o, string method, params object[] args)
         {
@@ -43,9 +27,9 @@ namespace DarkHero.Tests
         /// <summary>Changes the saved run (MapTable) through DBManager.</summary>
         static void Map(Session s, Action<object> change)
         {
-            object map = Table(s, "MapTable");
+            object map = s.Table("MapTable");
             change(map);
-            Save(s, map);
+            s.Save(map);
         }
 
         static void Troops(Session s, int num) { Map(s, m => { foreach (var x in (IList)Get(Get(m, "hero"), "soliders")) Set(x, "num", num); }); }
@@ -57,7 +41,7 @@ namespace DarkHero.Tests
 
         static int Troop(Session s, int sysId)
         {
-            foreach (var x in (IList)Get(Get(Table(s, "MapTable"), "hero"), "soliders"))
+            foreach (var x in (IList)Get(Get(s.Table("MapTable"), "hero"), "soliders"))
                 if ((int)Get(x, "sysId") == sysId) return (int)Get(x, "num");
             return -1;
         }
@@ -65,7 +49,7 @@ namespace DarkHero.Tests
         [Fact]
         public void J22_PrepareABattle_TheJinYiWeiTalentRevealsTheEnemy()
         {
-            using var s = Run();
+            using var s = EasyRun();
             string array = Do(s, ToFight + "|screen");
             Assert.Contains("title: 排兵布阵", array);
             Assert.Contains("[24]: 20 | 民兵", array);
@@ -86,14 +70,14 @@ namespace DarkHero.Tests
             Assert.Contains("Label_SoliderProperty: 仙童 | 阵营:仙族 | 类型:地面 | 生命:9", known);
 
             Assert.Contains("title: 钟馗vs仙童", Do(s, "click FightArray/solider/29|wait 2|screen"));
-            Assert.True((bool)Get(Table(s, "FightTable"), "fighting"));
+            Assert.True((bool)Get(s.Table("FightTable"), "fighting"));
         }
 
         [Fact]
         public void J23_Fight_MoveStandLookAndResumeWithTheRoundBonus()
         {
             string folder;
-            using (var s = Run())
+            using (var s = EasyRun())
             {
                 folder = s.DataPath;
                 string board = Do(s, Start + "|screen");
@@ -113,9 +97,9 @@ namespace DarkHero.Tests
                 Assert.Contains("stand: shown 23", archer);
                 Assert.Contains("attack: shown 17", archer);   // a ranged unit that has not moved reaches any enemy
 
-                object fight = Table(s, "FightTable");
+                object fight = s.Table("FightTable");
                 Set(fight, "round", 11);
-                Save(s, fight);
+                s.Save(fight);
             }
             using var again = new Session(folder, 1);   // a battle closed mid-way resumes on the next start
             string resumed = again.Run("click Login/enter", "wait 2", "click Common/speed", "screen");
@@ -133,12 +117,12 @@ namespace DarkHero.Tests
         [Fact]
         public void J24_CastSpells_DayBansTooLittleManaATargetedAndAnAreaSpell()
         {
-            using var s = Run();
+            using var s = EasyRun();
             s.Call("DataManager", "GetMagic", new string[0], 203);
             s.Call("DataManager", "GetMagic", new string[0], 501);
             Enemy(s, 13, 40);   // a group that outlasts two rounds
             Do(s, Start);
-            object map = Table(s, "MapTable");
+            object map = s.Table("MapTable");
 
             Set(map, "dayEventId", "无法");
             Assert.Contains("Label_Popup: 今日禁止使用法术", Do(s, "click Fight/tile/29|screen"));
@@ -173,7 +157,7 @@ namespace DarkHero.Tests
         [Fact]
         public void J25_TheResult_ASurrenderIsALossAWinGivesExpAndLevelsUp()
         {
-            using var s = Run();
+            using var s = EasyRun();
             string give = Do(s, Start + "|click Fight/tile/25|screen|click Button_ConfirmWindow|wait 3|screen");
             Assert.Contains("Button_ConfirmWindow: 放弃挑战", give);
             Assert.Contains("title: 战斗失败", give);
@@ -189,7 +173,7 @@ namespace DarkHero.Tests
             Assert.Contains("哇,升级啦(1 >> 2)", won);
             Assert.Contains("天赋点+1", won);
             // easy mode: half the dead are lost, rounded up
-            object archers = ((IList)Get(Table(s, "FightTable"), "soliders1"))[0];
+            object archers = ((IList)Get(s.Table("FightTable"), "soliders1"))[0];
             int lost = ((int)Get(archers, "totalNum") - (int)Get(archers, "num") + 1) / 2;
             Assert.Contains("[1]: " + lost + " | 弓手", won);
             Assert.Equal(8 - lost, Troop(s, 102));
@@ -202,7 +186,7 @@ namespace DarkHero.Tests
         public void J26_ReviveOnceAfterADefeatOrGiveUp()
         {
             string copy = Session.NewFolder(), folder;
-            using (var s = Run())
+            using (var s = EasyRun())
             {
                 folder = s.DataPath;
                 s.Call("DataManager", "NextMap", new string[0]);   // from gate 2 a lost army ends the run
@@ -239,7 +223,7 @@ namespace DarkHero.Tests
         [Fact]
         public void J27_EndTheJourneyAndSeeTheRunStatistics()
         {
-            using var s = Run();
+            using var s = EasyRun();
             Do(s, Start + "|click Fight/tile/18|click Fight/tile/17|wait 5|click Report/close|wait 1");
             Assert.Contains("Button_ConfirmWindow: 结束旅程", Do(s, "click BigMap/tile/25|screen"));
             string stats = Do(s, "click Button_ConfirmWindow|wait 3|screen");
@@ -249,7 +233,7 @@ namespace DarkHero.Tests
             Assert.Contains("战斗次数 | 1次", stats);
             Assert.Contains("胜利次数 | 1次", stats);
             Assert.Contains("击败士兵 | 2个", stats);
-            Assert.False((bool)Get(Table(s, "MapTable"), "playing"));
+            Assert.False((bool)Get(s.Table("MapTable"), "playing"));
             Assert.Contains("title: 英雄小屋", Do(s, "click ReportData/close|wait 1|screen"));
         }
 
@@ -257,15 +241,15 @@ namespace DarkHero.Tests
         /// 10 民兵 (8 hp, damage 2) on 18 beside 40 仙童 (9 hp, damage 1) on 17, 8 弓手 (16 hp, damage 3) far off on 4.</summary>
         sealed class Duel : IDisposable
         {
-            public readonly Session s = Run();
+            public readonly Session s = EasyRun();
             public readonly object ud, fight, map, melee, archer, enemy;
 
             public Duel()
             {
                 Do(s, Start);
                 ud = s.GetType("DataManager").GetField("userData").GetValue(null);
-                fight = Table(s, "FightTable");
-                map = Table(s, "MapTable");
+                fight = s.Table("FightTable");
+                map = s.Table("MapTable");
                 archer = ((IList)Get(fight, "soliders1"))[0];
                 melee = ((IList)Get(fight, "soliders1"))[1];
                 enemy = ((IList)Get(fight, "soliders2"))[0];

@@ -12,13 +12,12 @@ namespace DarkHero.Tests
     {
         static readonly string[] none = new string[0];
 
-        static object F(object o, string name) { return o.GetType().GetField(name).GetValue(o); }
-        static int I(object o, string name) { return int.Parse(F(o, name).ToString()); }
+        static int I(object o, string name) { return int.Parse(Session.Get(o, name).ToString()); }
         static object UD(Session s) { return s.GetType("DataManager").GetField("userData").GetValue(null); }
         static object U(Session s, string method, params object[] args) { var ud = UD(s); return ud.GetType().GetMethod(method, Array.ConvertAll(args, a => a.GetType())).Invoke(ud, args); }
-        static object Map(Session s) { return s.Call("DBManager", "GetTable", new[] { "MapTable" }, "MapTable"); }
-        static List<object> Tiles(Session s) { return ((IList)F(Map(s), "tiles")).Cast<object>().ToList(); }
-        static int G(object tile) { return (int)F(tile, "g"); }
+        static object Map(Session s) { return s.Table("MapTable"); }
+        static List<object> Tiles(Session s) { return ((IList)Session.Get(Map(s), "tiles")).Cast<object>().ToList(); }
+        static int G(object tile) { return (int)Session.Get(tile, "g"); }
 
         /// <summary>The first entry as LoginView and HerosView make it: tables, the five preset heroes, hero 101 free.</summary>
         static Session FirstEntry()
@@ -60,7 +59,7 @@ namespace DarkHero.Tests
         {
             using var s = FirstEntry();
             var setting = s.Call("DBManager", "GetTable", new[] { "SettingTable" }, "SettingTable");
-            Assert.True((bool)F(setting, "openGuide"));
+            Assert.True((bool)Session.Get(setting, "openGuide"));
             Assert.NotNull(s.Call("DBManager", "GetTable", new[] { "UserTable" }, "UserTable"));
             Assert.Equal(5, ((IList)s.Call("DBManager", "GetTableList", new[] { "HeroTable" }, "HeroTable")).Count);
             Assert.True((bool)U(s, "UnlockHero", 101));
@@ -81,12 +80,12 @@ namespace DarkHero.Tests
             using var s = FirstEntry();
             NewRun(s, 101);
             var map = Map(s);
-            Assert.True((bool)F(map, "playing"));
+            Assert.True((bool)Session.Get(map, "playing"));
             Assert.Equal(1, I(map, "gate"));
-            Assert.Equal("青石村", F(map, "name"));
+            Assert.Equal("青石村", Session.Get(map, "name"));
             Assert.Equal(5000, I(map, "goldNum"));
-            Assert.Equal(101, I(F(map, "hero"), "sysId"));
-            var probed = Tiles(s).Where(t => (bool)F(t, "probed")).ToList();
+            Assert.Equal(101, I(Session.Get(map, "hero"), "sysId"));
+            var probed = Tiles(s).Where(t => (bool)Session.Get(t, "probed")).ToList();
             Assert.Single(probed);
             Assert.Equal(1, G(probed[0]));   // 出生
             Assert.Equal(25, Tiles(s).Count);
@@ -98,7 +97,7 @@ namespace DarkHero.Tests
         {
             using var s = FirstEntry();
             NewRun(s, 101);
-            int coins = Tiles(s).Where(t => G(t) == 14).Select(t => (int)F(t, "id")).Single();   // 铜钱, next to the birth tile on Map_1
+            int coins = Tiles(s).Where(t => G(t) == 14).Select(t => (int)Session.Get(t, "id")).Single();   // 铜钱, next to the birth tile on Map_1
             int gold = I(Map(s), "goldNum");
             Assert.True((bool)s.Call("DataManager", "ProbeTile", none, coins));
             Assert.Equal(2, (int)U(s, "GetMobility"));
@@ -107,8 +106,8 @@ namespace DarkHero.Tests
             Assert.True((bool)U(s, "IsProbedTileById", coins));
 
             // refused, at no cost: the same tile again, an enemy, a tile out of reach
-            int enemy = Tiles(s).Where(t => G(t) == 21 || G(t) == 22).Select(t => (int)F(t, "id")).First();
-            int far = Tiles(s).Where(t => !(bool)U(s, "RetouchTileById", (int)F(t, "id"))).Select(t => (int)F(t, "id")).First();
+            int enemy = Tiles(s).Where(t => G(t) == 21 || G(t) == 22).Select(t => (int)Session.Get(t, "id")).First();
+            int far = Tiles(s).Where(t => !(bool)U(s, "RetouchTileById", (int)Session.Get(t, "id"))).Select(t => (int)Session.Get(t, "id")).First();
             foreach (int tile in new[] { coins, enemy, far })
                 Assert.False((bool)s.Call("DataManager", "ProbeTile", none, tile));
             Assert.Equal(2, (int)U(s, "GetMobility"));
@@ -121,11 +120,11 @@ namespace DarkHero.Tests
             using var s = FirstEntry();
             NewRun(s, 102);
             NextMapTo(s, 10);
-            Assert.Equal(10, names[(string)F(Map(s), "name")]);
+            Assert.Equal(10, names[(string)Session.Get(Map(s), "name")]);
             NextMapTo(s, 11);
-            Assert.InRange(names[(string)F(Map(s), "name")], 101, 120);
+            Assert.InRange(names[(string)Session.Get(Map(s), "name")], 101, 120);
             NextMapTo(s, 26);
-            Assert.InRange(names[(string)F(Map(s), "name")], 501, 510);
+            Assert.InRange(names[(string)Session.Get(Map(s), "name")], 501, 510);
             NextMapTo(s, 30);
             Assert.Equal("第30关", U(s, "GetMapName"));   // easy runs: generated from gate 30
             Assert.Equal(6, Tiles(s).Count(t => G(t) == 26));
@@ -133,19 +132,19 @@ namespace DarkHero.Tests
 
             // custom runs: Map_0 first, then the special missions at multiples of 5 from 30, generated between them
             NewRun(s, 10001, true);
-            Assert.Equal(0, names[(string)F(Map(s), "name")]);
+            Assert.Equal(0, names[(string)Session.Get(Map(s), "name")]);
             NextMapTo(s, 25);
-            Assert.InRange(names[(string)F(Map(s), "name")], 101, 120);
+            Assert.InRange(names[(string)Session.Get(Map(s), "name")], 101, 120);
             NextMapTo(s, 29);
-            Assert.InRange(names[(string)F(Map(s), "name")], 501, 510);
+            Assert.InRange(names[(string)Session.Get(Map(s), "name")], 501, 510);
             NextMapTo(s, 30);
-            Assert.Equal(2002, names[(string)F(Map(s), "name")]);
+            Assert.Equal(2002, names[(string)Session.Get(Map(s), "name")]);
             NextMapTo(s, 31);
             Assert.Equal("第31关", U(s, "GetMapName"));
             NextMapTo(s, 35);
-            Assert.Equal(2001, names[(string)F(Map(s), "name")]);
+            Assert.Equal(2001, names[(string)Session.Get(Map(s), "name")]);
             NextMapTo(s, 40);
-            Assert.Equal(2006, names[(string)F(Map(s), "name")]);
+            Assert.Equal(2006, names[(string)Session.Get(Map(s), "name")]);
         }
 
         [Fact]
@@ -158,7 +157,7 @@ namespace DarkHero.Tests
                 NewRun(s, hero);
                 NextMapTo(s, 32);
                 Assert.Equal("第32关", U(s, "GetMapName"));
-                Assert.Equal(hero, I(F(Map(s), "hero"), "sysId"));
+                Assert.Equal(hero, I(Session.Get(Map(s), "hero"), "sysId"));
             }
         }
     }

@@ -15,8 +15,7 @@ namespace DarkHero.Tests
 
         static string Field(Session s, string table, string field)
         {
-            object t = s.Call("DBManager", "GetTable", new[] { table }, table);
-            return t.GetType().GetField(field).GetValue(t).ToString();
+            return Session.Get(s.Table(table), field).ToString();
         }
 
         [Fact]

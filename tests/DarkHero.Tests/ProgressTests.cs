@@ -6,17 +6,12 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
+    using static Session;
+
     /// <summary>Progress jobs: exile (J28), beard hero (J29), statistics (J30), science (J34).</summary>
     public class ProgressTests
     {
-        // sets an int/ObscuredInt field of a saved table
-        static void Set(object table, string field, int value)
-        {
-            var f = table.GetType().GetField(field);
-            f.SetValue(table, f.FieldType == typeof(int) ? value : f.FieldType.GetMethod("op_Implicit", new[] { typeof(int) }).Invoke(null, new object[] { value }));
-        }
-
-        static object Map(Session s) { return s.Call("DBManager", "GetTable", new[] { "MapTable" }, "MapTable"); }
+        static object Map(Session s) { return s.Table("MapTable"); }
 
         // the running run jumps to the area after `gate` through the game's own NextMap
         static void GoToGate(Session s, int gate)

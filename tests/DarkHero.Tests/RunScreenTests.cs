@@ -3,29 +3,16 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
+    using static Session;
+
     /// <summary>The screens of a run: contract, tavern, treasure house, talents, soldiers, 10× draw, mana (J15–J21).</summary>
     public class RunScreenTests
     {
-        static Session EasyRun()
-        {
-            var s = new Session();
-            s.Run("click Login/enter", "wait 2", "click Heros/hero/0", "wait 1", "click Hero/solider/29", "wait 3");
-            return s;
-        }
-
         static Session CustomRun()
         {
             var s = new Session();
             s.Run("click Login/enter", "wait 2", "click Heros/hero/5", "wait 1", "type InputName/text 阿飞", "click InputName/get", "wait 3");
             return s;
-        }
-
-        /// <summary>Index of the first list item whose text matches.</summary>
-        static string Item(string screen, string text)
-        {
-            var m = Regex.Match(screen, @"\[(\d+)\]: " + text);
-            Assert.True(m.Success, text + " not on screen:\n" + screen);
-            return m.Groups[1].Value;
         }
 
         /// <summary>The next map, explored with the game's own DataManager.NextMap / ProbeTile on every tile it can reach but taverns and treasure houses.</summary>

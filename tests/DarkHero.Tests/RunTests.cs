@@ -4,25 +4,12 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
+    using static Session;
+
     /// <summary>Runs and the map: start/continue/restart (J9, J10), explore (J11), new day (J12), next area (J13), rebirth (J14), tutorial (J39), play time (B2), resume (B3).</summary>
     public class RunTests
     {
         static readonly string[] none = new string[0];
-
-        static Session EasyRun()
-        {
-            var s = new Session();
-            s.Run("click Login/enter", "wait 2", "click Heros/hero/0", "wait 1", "click Hero/solider/29", "wait 3");
-            return s;
-        }
-
-        /// <summary>Index of the first list item whose text matches.</summary>
-        static string Item(string screen, string text)
-        {
-            var m = Regex.Match(screen, @"\[(\d+)\]: " + text);
-            Assert.True(m.Success, text + " not on screen:\n" + screen);
-            return m.Groups[1].Value;
-        }
 
         static bool Is(Session s, string method, int tile)
         {

@@ -83,6 +83,37 @@ namespace DarkHero.Tests
             throw new MissingMethodException(typeName, method);
         }
 
+        /// <summary>Logs in and starts an easy run with hero 101 (钟馗), as a player would.</summary>
+        public static Session EasyRun(int seed = 1)
+        {
+            var s = new Session(null, seed);
+            s.Run("click Login/enter", "wait 2", "click Heros/hero/0", "wait 1", "click Hero/solider/29", "wait 3");
+            return s;
+        }
+
+        /// <summary>Index of the first list item whose text matches.</summary>
+        public static string Item(string screen, string text)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\]: " + text);
+            Xunit.Assert.True(m.Success, text + " not on screen:\n" + screen);
+            return m.Groups[1].Value;
+        }
+
+        /// <summary>A one-row saved table (DBManager.GetTable) and saving one back (DBManager.Sava).</summary>
+        public object Table(string name) { return Call("DBManager", "GetTable", new[] { name }, name); }
+        public void Save(object table) { Call("DBManager", "Sava", new[] { table.GetType().Name }, table); }
+
+        public static object Get(object o, string field) { return o.GetType().GetField(field).GetValue(o); }
+
+        /// <summary>Sets a field of a game object; an ObscuredInt field takes an int, an enum field a member name.</summary>
+        public static void Set(object o, string field, object value)
+        {
+            var f = o.GetType().GetField(field);
+            if (f.FieldType.IsEnum) value = Enum.Parse(f.FieldType, (string)value);
+            else if (f.FieldType.Name == "ObscuredInt") value = f.FieldType.GetMethod("op_Implicit", new[] { typeof(int) }).Invoke(null, new[] { value });
+            f.SetValue(o, value);
+        }
+
         public void Dispose() { context.Unload(); }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Android side of the EvdeRo SDK (Java class com.evdero.sdks.SdkManager): tools, toast, login, billing and ads, answering through UnitySendMessage("SdkManager", "OnEventMsg", json).
 using System;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -9,9 +8,6 @@ namespace EvdeRoSdk
     /// <summary>The device's state that tests read or set.</summary>
     public static class JavaSdk
     {
-        /// <summary>Every toast shown (also printed as "toast: text").</summary>
-        public static readonly List<string> Toasts = new List<string>();
-
         /// <summary>false: payByProduct answers Fail (nothing is paid). Only a test sets it to make payments answer Succ.</summary>
         public static bool PaySucceeds;
 
@@ -83,7 +79,6 @@ namespace EvdeRoSdk
             {
                 case "showToast":
                     string text = JavaSdk.Arg(args, 0);
-                    JavaSdk.Toasts.Add(text);
                     Console.WriteLine("toast: " + text);
                     return null;
                 case "getDeviceId": return ""; // none: the game makes its own

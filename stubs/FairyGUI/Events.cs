@@ -24,8 +24,6 @@ namespace FairyGUI
             this.type = type;
         }
 
-        public bool isEmpty { get { return callbacks == null; } }
-
         // as FairyGUI: adding the same handler twice keeps one copy
         public void Add(EventCallback0 callback)
         {

@@ -63,7 +63,6 @@ namespace FairyGUI
         public GButton asButton { get { return this as GButton; } }
         public GGraph asGraph { get { return this as GGraph; } }
         public GLabel asLabel { get { return this as GLabel; } }
-        public GList asList { get { return this as GList; } }
         public GTextField asTextField { get { return this as GTextField; } }
 
         /// <summary>Centres this object in its parent (GRoot when it has none).</summary>
@@ -193,11 +192,6 @@ namespace FairyGUI
             return children[index];
         }
 
-        public int GetChildIndex(GObject child)
-        {
-            return children.IndexOf(child);
-        }
-
         public GObject[] GetChildren()
         {
             return children.ToArray();
@@ -249,12 +243,6 @@ namespace FairyGUI
         {
             popups.Add(popup);
             AddChild(popup);
-        }
-
-        public void HidePopup()
-        {
-            foreach (var p in popups.ToArray()) p.RemoveFromParent();
-            popups.Clear();
         }
 
         /// <summary>A touch on target: closes the popups that do not contain it.</summary>

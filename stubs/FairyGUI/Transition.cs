@@ -19,7 +19,6 @@ namespace FairyGUI
 
         readonly string[] labels;
         readonly Dictionary<string, TransitionHook> hooks = new Dictionary<string, TransitionHook>();
-        readonly Dictionary<string, object[]> values = new Dictionary<string, object[]>();
 
         bool m_playing, paused;
         int times, passes, startFrame, session;
@@ -36,7 +35,6 @@ namespace FairyGUI
 
         public bool playing { get { return m_playing; } }
         public bool isPaused { get { return paused; } }
-        public string[] GetLabels() { return (string[])labels.Clone(); }
 
         public void Play() { Play(1, 0, null); }
         public void Play(PlayCompleteCallback onComplete) { Play(1, 0, onComplete); }
@@ -84,19 +82,10 @@ namespace FairyGUI
             else hooks[label] = callback;
         }
 
-        public void ClearHooks() { hooks.Clear(); }
-
         public void SetValue(string label, params object[] aParams)
         {
+            // the package format holds no keyframe values to overwrite: only the label is checked
             CheckLabel(label);
-            values[label] = aParams;
-        }
-
-        /// <summary>The values last given to SetValue for that label (null if none).</summary>
-        public object[] GetValues(string label)
-        {
-            CheckLabel(label);
-            return values.TryGetValue(label, out object[] v) ? v : null;
         }
 
         void CheckLabel(string label)

@@ -23,11 +23,6 @@ namespace FairyGUI
         {
             return extensions.TryGetValue("ui://" + pkgName + "/" + resName, out Type t) ? t : null;
         }
-
-        public static void Clear()
-        {
-            extensions.Clear();
-        }
     }
 
     public class UIPackage
@@ -71,16 +66,6 @@ namespace FairyGUI
         {
             return name != null && byName.TryGetValue(name, out UIPackage p) ? p : null;
         }
-
-        public static void RemoveAllPackages()
-        {
-            byName.Clear();
-            byPath.Clear();
-        }
-
-        public bool HasComponent(string resName) { return components.ContainsKey(resName); }
-
-        public IEnumerable<string> GetComponentNames() { return components.Keys; }
 
         /// <summary>Builds component <paramref name="resName"/> of package <paramref name="pkgName"/>; null when either is unknown.</summary>
         public static GObject CreateObject(string pkgName, string resName)

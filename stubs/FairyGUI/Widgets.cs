@@ -45,17 +45,9 @@ namespace FairyGUI
 
     public class Shape
     {
-        public float lineSize { get; private set; }
-        public Color lineColor { get; private set; }
-        public Color fillColor { get; private set; }
-        public bool isEmpty { get; private set; } = true;
-
+        /// <summary>Nothing is drawn without a renderer.</summary>
         public void DrawRect(float lineSize, Color lineColor, Color fillColor)
         {
-            this.lineSize = lineSize;
-            this.lineColor = lineColor;
-            this.fillColor = fillColor;
-            isEmpty = false;
         }
     }
 

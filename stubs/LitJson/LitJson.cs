@@ -27,10 +27,8 @@ namespace LitJson
         public bool IsArray { get { return token.Type == JTokenType.Array; } }
         public bool IsString { get { return token.Type == JTokenType.String; } }
         public bool IsBoolean { get { return token.Type == JTokenType.Boolean; } }
-        public bool IsDouble { get { return token.Type == JTokenType.Float; } }
         /// <summary>An integer that fits an int (LitJson keeps larger ones as long).</summary>
         public bool IsInt { get { return token.Type == JTokenType.Integer && Fits((JValue)token); } }
-        public bool IsLong { get { return token.Type == JTokenType.Integer && !Fits((JValue)token); } }
 
         static bool Fits(JValue v)
         {
@@ -89,8 +87,6 @@ namespace LitJson
         }
 
         public static implicit operator JsonData(int data) { return new JsonData(new JValue(data)); }
-        public static implicit operator JsonData(long data) { return new JsonData(new JValue(data)); }
-        public static implicit operator JsonData(double data) { return new JsonData(new JValue(data)); }
         public static implicit operator JsonData(bool data) { return new JsonData(new JValue(data)); }
         public static implicit operator JsonData(string data) { return data == null ? null : new JsonData(new JValue(data)); }
 
@@ -98,18 +94,6 @@ namespace LitJson
         {
             if (!data.IsInt) throw new InvalidCastException("Instance of JsonData doesn't hold an int");
             return (int)data.token;
-        }
-
-        public static explicit operator long(JsonData data)
-        {
-            if (data.token.Type != JTokenType.Integer) throw new InvalidCastException("Instance of JsonData doesn't hold a long");
-            return (long)data.token;
-        }
-
-        public static explicit operator double(JsonData data)
-        {
-            if (data.token.Type != JTokenType.Float) throw new InvalidCastException("Instance of JsonData doesn't hold a double");
-            return (double)data.token;
         }
 
         public static explicit operator bool(JsonData data)

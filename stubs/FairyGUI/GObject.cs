@@ -83,6 +83,12 @@ namespace FairyGUI
             parent?.RemoveChild(this);
         }
 
+        /// <summary>Takes the object off its parent; there is no display object to free here.</summary>
+        public void Dispose()
+        {
+            RemoveFromParent();
+        }
+
         /// <summary>A point in this object's space, in the space of <paramref name="r"/> (GRoot when null): offset by this object's and its ancestors' positions.</summary>
         public Vector2 LocalToRoot(Vector2 pt, GRoot r)
         {

@@ -42,7 +42,7 @@ namespace DarkHero.Tests
         }
 
         // a hard run: a contract troop, one talent if asked (the best power is then recorded), ended; back in the hut
-        static Session HardRunEnded(string name, bool learn)
+        internal static Session HardRunEnded(string name, bool learn)
         {
             var s = new Session();
             string map = s.Run("click Login/enter", "wait 2", "click Heros/hero/5", "wait 1", "type InputName/text " + name, "click InputName/get", "wait 3", "screen");

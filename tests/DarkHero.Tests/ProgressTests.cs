@@ -137,6 +137,18 @@ namespace DarkHero.Tests
         }
 
         [Fact]
+        public void J30_TheHardBestHeroIsKeptAfterARestart()
+        {
+            var s = OnlineTests.HardRunEnded("王五", true);
+            s.Dispose();
+            using var again = new Session(s.DataPath);
+            string screen = again.Run("click Login/enter", "wait 2", "click Heros/hero/28", "wait 1", "click ReportData/reportData/0", "screen");
+            Assert.Contains("select1: 困难 | 315", screen);
+            screen = again.Run("click Component_Select2Window/select1", "wait 0.5", "screen");
+            Assert.Contains("title: 王五 | 自定义", screen);
+        }
+
+        [Fact]
         public void J34_ScienceUnlocksAtHardGate30AndUpgradesWithEnergy()
         {
             using var s = new Session();

@@ -82,6 +82,11 @@ namespace DarkHero.Tests
             string newType = Item(screen, @"\d+ \| \S+ \| \d+铜钱\n(?!      race: 已上阵)");
             var offer = Regex.Match(screen, @"\[" + newType + @"\]: (\d+) \| (\S+) \| (\d+)铜钱");
             int gold = Gold(screen);
+            // with no talent, treasure or price day event an offer costs the troops' list price
+            var exchange = (System.Collections.IList)Get(s.Table("MapTable"), "exchange");
+            var gameConfig = s.GetType("DataManager").GetField("gameConfig").GetValue(null);
+            var config = gameConfig.GetType().GetMethod("GetSoliderConfigBySysId").Invoke(gameConfig, new[] { exchange[int.Parse(newType)] });
+            Assert.Equal((int)Get(config, "price") * int.Parse(offer.Groups[1].Value), int.Parse(offer.Groups[3].Value));
             Assert.Contains("[29]: 招募 | " + offer.Groups[3].Value + "铜钱", s.Run("click Exchange/exchange/" + newType, "wait 0.3", "screen"));
             screen = s.Run("click Exchange/exchange/29", "wait 1", "screen");
             Assert.Contains(offer.Groups[2].Value + "+" + offer.Groups[1].Value, screen);

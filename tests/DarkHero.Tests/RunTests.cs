@@ -130,7 +130,7 @@ namespace DarkHero.Tests
             Assert.Contains("[29]: 冒险 | 开始旅程", s.Screen());
             screen = s.Run("click Hero/solider/29", "wait 3", "screen");
             Assert.Contains("title: 青石村 | (第1关)", screen);
-            Assert.Contains("[29]: 仙族 | 查看信息", screen);
+            Assert.Contains("[29]: 哪吒 | 查看信息", screen);
             Assert.Contains("行动力 | 4/4", screen);
         }
 

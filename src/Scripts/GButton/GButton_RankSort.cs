@@ -129,7 +129,7 @@ public class GButton_RankSort : GButton
         onClick.Clear();
         onClick.Add(() =>
         {
-            string value = "[size=60][color=#2FFAE5]查看[/color][/size]\n[size=36]英雄数据[size=36]";
+            string value = "[size=60][color=#2FFAE5]查看[/color][/size]\n[size=36]英雄数据[/size]";
             MonoSingleton<UIManager>.Instance.ShowPopup_ConfirmWindow2(value, () =>
             {
                 NetController.getHightData((int)rankData["playerId"], (isOk, data) =>

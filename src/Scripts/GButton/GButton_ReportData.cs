@@ -153,8 +153,8 @@ public class GButton_ReportData : GButton
 
             MonoSingleton<AudioManager>.Instance.PlayClick();
             string value = "选择数据";
-            string msg1 = $"[size=60][color=#{"2FFAE5"}]困难[/color][/size]\n[size=36]{dataTable.maxPower_new}[size=36]";
-            string msg2 = $"[size=60][color=#{"02E702"}]容易[/color][/size]\n[size=36]{dataTable.maxPower}[size=36]";
+            string msg1 = $"[size=60][color=#{"2FFAE5"}]困难[/color][/size]\n[size=36]{dataTable.maxPower_new}[/size]";
+            string msg2 = $"[size=60][color=#{"02E702"}]容易[/color][/size]\n[size=36]{dataTable.maxPower}[/size]";
             MonoSingleton<UIManager>.Instance.ShowPopup_Select2Window(value, msg1, msg2, () =>
             {
                 OnLookHero(roleTable_new);

@@ -263,8 +263,8 @@ public static class DBManager
                 if (change)
                 {
                     tableIdMap[funcName].countId++;
-                    SavaSList(tableIdMap[funcName]);
                 }
+                SavaSList(tableIdMap[funcName]);
                 return true;
             }
         }
@@ -296,6 +296,7 @@ public static class DBManager
             && tableIdMap[funcName].list != null
             && tableIdMap[funcName].list.Count > 0)
         {
+            tableIdMap[funcName].list.ForEach(id => DeleteTableData(funcName, id));
             tableIdMap[funcName].list.Clear();
             SavaSList(tableIdMap[funcName]);
             if (tableMap.ContainsKey(funcName) && tableMap[funcName] != null)
@@ -313,7 +314,11 @@ public static class DBManager
     }
     public static bool Remove<T>(T t) where T : BaseTable
     {
-        if (RemoveRelationId(t) && RemoveTable(t)) return true;
+        if (RemoveRelationId(t))
+        {
+            if (!RemoveTable(t)) DeleteTableData(t.GetType().ToString(), t.id);
+            return true;
+        }
         return false;
 
     }

@@ -81,6 +81,8 @@ public class GameConfig
         });
 
         soliderMap.Clear();
+        soliderLevelMap.Clear();
+        soliderRaceMap.Clear();
         soliderSysList.ForEach(config =>
         {
             soliderMap.Add(config.sysId, config);

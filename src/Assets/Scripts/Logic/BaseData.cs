@@ -441,7 +441,7 @@ public class AIData : BaseData
                     }
                     else
                     {
-                        return -1;
+                        return b.backed ? 0 : -1;
                     }
                 });
                 return list[0];

@@ -69,6 +69,7 @@ namespace EvdeRo
         void OnInitFail()
         {
             SdkManager.Instance.HideUILock();
+            OnVideoRewardFail();
         }
 
         void OnInitVideoSucc()
@@ -80,6 +81,7 @@ namespace EvdeRo
         void OnInitVideoFail()
         {
             SdkManager.Instance.HideUILock();
+            OnVideoRewardFail();
         }
 
         void OnVideoLoading()
@@ -104,6 +106,7 @@ namespace EvdeRo
         void OnVideoShowFail()
         {
             SdkManager.Instance.HideUILock();
+            OnVideoRewardFail();
         }
 
         void OnVideoRewardSucc()

@@ -21,7 +21,7 @@ public class DivHelper : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.F11))
+        if (isOk && Input.GetKeyDown(KeyCode.F11))
         {
             NetController.SetDisable(DataManager.userData.GetRoleId(), null);
         }

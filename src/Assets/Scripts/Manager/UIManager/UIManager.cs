@@ -22,6 +22,7 @@ public class UIManager : MonoSingleton<UIManager>
     private Dictionary<string, BaseView> viewMap = new Dictionary<string, BaseView>();
     private Dictionary<string, Stack<GComponent>> poolMap = new Dictionary<string, Stack<GComponent>>();
     private Dictionary<GComponent, string> poolNameMap = new Dictionary<GComponent, string>();
+    private Dictionary<GComponent, BaseView> poolViewMap = new Dictionary<GComponent, BaseView>();
     private GObject lastPopup;
 
     private void Awake()
@@ -203,17 +204,29 @@ public class UIManager : MonoSingleton<UIManager>
     public T GetGComponent<T, T1>(GComponent parent, string pkgName, string gcomName, string poolName = null) where T : GComponent where T1 : BaseView, new()
     {
         T gcom = GetGComponent<T>(parent, pkgName, gcomName, poolName);
-        GameObject go = new GameObject(gcomName);
-        go.AddComponent<T1>().SetView(gcom);
+        GetView<T1>(gcom, gcomName);
         return gcom;
+    }
+
+    /// <summary>
+    /// 组件的界面 池里取回的组件沿用已挂的界面
+    /// </summary>
+    private T1 GetView<T1>(GComponent gcom, string gcomName) where T1 : BaseView, new()
+    {
+        if (poolViewMap.TryGetValue(gcom, out BaseView baseView) && baseView is T1)
+            return (T1)baseView;
+        GameObject go = new GameObject(gcomName);
+        T1 view = go.AddComponent<T1>();
+        view.SetView(gcom);
+        if (poolNameMap.ContainsKey(gcom))
+            poolViewMap[gcom] = view;
+        return view;
     }
 
     public T GetGComponent<T, T1, T2>(GComponent parent, string pkgName, string gcomName, T2 arg1, string poolName = null) where T : GComponent where T1 : BaseView, new()
     {
         T gcom = GetGComponent<T>(parent, pkgName, gcomName, poolName);
-        GameObject go = new GameObject(gcomName);
-        T1 view = go.AddComponent<T1>();
-        view.SetView(gcom);
+        T1 view = GetView<T1>(gcom, gcomName);
         view.SetData<T2>(arg1);
         return gcom;
     }
@@ -221,9 +234,7 @@ public class UIManager : MonoSingleton<UIManager>
     public T GetGComponent<T, T1, T2, T3>(GComponent parent, string pkgName, string gcomName, T2 arg1, T3 arg2, string poolName = null) where T : GComponent where T1 : BaseView, new()
     {
         T gcom = GetGComponent<T>(parent, pkgName, gcomName, poolName);
-        GameObject go = new GameObject(gcomName);
-        T1 view = go.AddComponent<T1>();
-        view.SetView(gcom);
+        T1 view = GetView<T1>(gcom, gcomName);
         view.SetData<T2, T3>(arg1, arg2);
         return gcom;
     }
@@ -344,7 +355,7 @@ public class UIManager : MonoSingleton<UIManager>
         Transition show = tip.GetTransition(BaseView.SHOW);
         PlayCompleteCallback done = () =>
         {
-            tip.RemoveFromParent();
+            tip.Dispose();
             onDone?.Invoke();
         };
         if (show != null)

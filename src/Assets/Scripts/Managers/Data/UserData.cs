@@ -2939,7 +2939,7 @@ public class UserData : BaseData {
         if (mapTable.custom) {
             return mapTable.customHeroName;
         }
-        return DataManager.gameConfig.GetHeroSysConfigBySysId(mapTable.hero.sysId).race ?? "";
+        return DataManager.gameConfig.GetHeroSysConfigBySysId(mapTable.hero.sysId).name ?? "";
     }
 
     /// <summary>
@@ -3160,8 +3160,8 @@ public class UserData : BaseData {
             count -= 50;
         }
 
-        if (count < 50) {
-            count = 50;
+        if (count < -50) {
+            count = -50;
         }
 
         value = CalcAddValue(value, count);
@@ -4383,7 +4383,7 @@ public class UserData : BaseData {
     /// <returns></returns>
     private bool CalcJudge() {
         SkillSysConfig skillSysConfig = DataManager.gameConfig.GetSkillConfigBySysId(126);
-        return UnityEngine.Random.Range(0, 101) <= skillSysConfig.value;
+        return UnityEngine.Random.Range(1, 101) <= skillSysConfig.value;
     }
 
     /// <summary>
@@ -4747,7 +4747,7 @@ public class UserData : BaseData {
             magicType = config.kinds[1];
         }
         if (Playing() && magicType == MagicType.增益) {
-            if (HasTreasure(mapTable.hero, 4006)) {//魔法会钥匙
+            if (HasTreasure(hero, 4006)) {//魔法会钥匙
                 if ((cost % 2) == 1) {
                     cost++;
                 }
@@ -5161,9 +5161,7 @@ public class UserData : BaseData {
                     }
                 } else if (buffType == MagicType.恢复) {
                     int value = magic * magicConfig.value;
-                    if (HasTreasure(hero, 3007)) {
-                        value *= 2;
-                    }
+                    value = GetMagicRecover(hero, value);
                     RecoverMagic(magicId, value, elementKind, info);
                 } else if (buffType == MagicType.辅助) {
                     HelperMagic(magicId, magic, info);

@@ -173,7 +173,10 @@ public class GButton_DivMenu : GButton
     private void OnChangePage()
     {      
         EventCenter.Broadcast<int>(GameEvent.DivMenuPageChange, page);
-        OnSelected_GameEvent(selectedGameEvent);
+        if (selectedGameEvent != null)
+        {
+            OnSelected_GameEvent(selectedGameEvent);
+        }
     }
 
 

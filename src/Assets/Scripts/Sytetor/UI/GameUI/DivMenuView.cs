@@ -56,6 +56,10 @@ public class DivMenuView : BaseView
             {
 				menus[i].SetGameEventConfig(eventList[j]);
 			}
+			else
+			{
+				menus[i].Hide();
+			}
 		}
 
 		// 设置page显示

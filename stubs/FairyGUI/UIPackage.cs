@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI's UIPackage and UIObjectFactory: packages are XML files under Resources/ (format in DESIGN.md), components are built into GObject trees.
+// Stand-in for FairyGUI's UIPackage and UIObjectFactory: packages are XML files under Resources/, components are built into GObject trees.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -146,8 +146,8 @@ public class AudioManager : MonoSingleton<AudioManager>
     public void PlayGrass()
     {
 
-        int a = Random.Range(1, 10);
-        PlayEffect(string.Format("Grass1 {0}-Audio", a));
+        int index = Random.Range(1, 10);
+        PlayEffect(string.Format("Grass1 {0}-Audio", index));
     }
 
     public void PlayStand()
@@ -157,9 +157,9 @@ public class AudioManager : MonoSingleton<AudioManager>
 
     public void PlayAttack()
     {
-        int a = Random.Range(1, 16);
+        int index = Random.Range(1, 16);
 
-        PlayEffect("HammerImpact" + a, 0.5f);
+        PlayEffect("HammerImpact" + index, 0.5f);
     }
 
     public void PlayGameOver(bool isWin)
@@ -170,8 +170,8 @@ public class AudioManager : MonoSingleton<AudioManager>
         }
         else
         {
-            int a = Random.Range(1, 4);
-            PlayEffect(string.Format("game_over_{0}", a));
+            int index = Random.Range(1, 4);
+            PlayEffect(string.Format("game_over_{0}", index));
         }
     }
 

@@ -188,10 +188,10 @@ public class CFPManager : MonoBehaviour {
         twist.enabled = true;
         twist.Distortion = 0;
 
-        int dic = Random.Range(0, 2);
-        if(dic == 0)
+        int direction = Random.Range(0, 2);
+        if(direction == 0)
         {
-            dic = -1;
+            direction = -1;
         }
 
         float angle = 3.14f;
@@ -200,12 +200,12 @@ public class CFPManager : MonoBehaviour {
         }, delegate (float x)
         {
             twist.Distortion = x;
-        }, angle * 0.5f * dic, 1f).OnComplete(delegate()
+        }, angle * 0.5f * direction, 1f).OnComplete(delegate()
         {
             cb();
             DOTween.To(delegate ()
             {
-                return angle * 0.5f * dic;
+                return angle * 0.5f * direction;
             }, delegate (float x)
             {
                 twist.Distortion = x;

@@ -287,10 +287,10 @@ public class GameConfig
     public List<SoliderSysConfig> GetRandomSoliderListByRace()
     {
         List<SoliderSysConfig> list = new List<SoliderSysConfig>();
-        var icons = GetSoliderListByRace(GetRandomRace());
-        for(int i = 0;i < icons.Count; i++)
+        var raceSoliders = GetSoliderListByRace(GetRandomRace());
+        for(int i = 0;i < raceSoliders.Count; i++)
         {
-            list.Add(icons[i]);
+            list.Add(raceSoliders[i]);
         }
         if(list.Count > 10)
         {
@@ -317,14 +317,12 @@ public class GameConfig
     public SoliderSysConfig GetRandomSoliderConfigByLevel(int level)
     {
         var list = soliderLevelMap[level];
-        var config = list[UnityEngine.Random.Range(0 , list.Count)];
-        return config;
+        return list[UnityEngine.Random.Range(0 , list.Count)];
     }
     public SoliderSysConfig GetRandomSoliderConfig()
     {
         var list = GetSoliderByLevel1_6();
-        var config = list[UnityEngine.Random.Range(0 , list.Count)];
-        return config;
+        return list[UnityEngine.Random.Range(0 , list.Count)];
     }
     #endregion
 
@@ -343,19 +341,19 @@ public class GameConfig
     }
     public List<MagicSysConfig> GetHighMagic()
     {
-        List<MagicSysConfig> group2 = GetMagicByLevel(3); 
-        List<MagicSysConfig> group3 = GetMagicByLevel(4);
-        List<MagicSysConfig> group4 = GetMagicByLevel(5);
+        List<MagicSysConfig> level3Magics = GetMagicByLevel(3); 
+        List<MagicSysConfig> level4Magics = GetMagicByLevel(4);
+        List<MagicSysConfig> level5Magics = GetMagicByLevel(5);
         List<MagicSysConfig> highMagic = new List<MagicSysConfig>();
-        group2.ForEach(c =>
+        level3Magics.ForEach(c =>
         {
             highMagic.Add(c);
         });
-        group3.ForEach(c =>
+        level4Magics.ForEach(c =>
         {
             highMagic.Add(c);
         });
-        group4.ForEach(c =>
+        level5Magics.ForEach(c =>
         {
             highMagic.Add(c);
         });
@@ -363,14 +361,14 @@ public class GameConfig
     }
     public List<MagicSysConfig> GetLowMagic()
     {
-        List<MagicSysConfig> group2 = GetMagicByLevel(1);
-        List<MagicSysConfig> group3 = GetMagicByLevel(2);
+        List<MagicSysConfig> level1Magics = GetMagicByLevel(1);
+        List<MagicSysConfig> level2Magics = GetMagicByLevel(2);
         List<MagicSysConfig> lowMagic = new List<MagicSysConfig>();
-        group2.ForEach(c =>
+        level1Magics.ForEach(c =>
         {
             lowMagic.Add(c);
         });
-        group3.ForEach(c =>
+        level2Magics.ForEach(c =>
         {
             lowMagic.Add(c);
         });
@@ -438,8 +436,7 @@ public class GameConfig
         {
             index = count - 1;
         }
-        string color = this.baseSysConfig.qualityColorList[index];
-        return color;
+        return this.baseSysConfig.qualityColorList[index];
     }
     #endregion
 
@@ -461,13 +458,11 @@ public class GameConfig
         {
             speed = count - 1;
         }
-        string desc = this.baseSysConfig.speedDescList[speed];
-        return desc;
+        return this.baseSysConfig.speedDescList[speed];
     }
     public string GetSpeedQualityColor(int speed)
     {
-        int index = speed;
-        return GetQualityColor(index);
+        return GetQualityColor(speed);
     }
     #endregion
     #region 士气幸运
@@ -483,8 +478,7 @@ public class GameConfig
         {
             index = count - 1;
         }
-        string desc = this.baseSysConfig.moraleAndLuckyDesckList[index];
-        return desc;
+        return this.baseSysConfig.moraleAndLuckyDesckList[index];
     }
     public string GetMoralAndLuckyQualityColor(int value)
     {
@@ -502,8 +496,7 @@ public class GameConfig
     public string GetLuckDescByValue(int value)
     {
         value += 3;
-        string desc = baseSysConfig.luckyDescList[value];
-        return desc;
+        return baseSysConfig.luckyDescList[value];
     }
     #endregion
 
@@ -549,8 +542,7 @@ public class GameConfig
         {
             index = count - 1;
         }
-        string desc = this.baseSysConfig.talentDescList[index];
-        return desc;
+        return this.baseSysConfig.talentDescList[index];
     }
     #endregion
 
@@ -628,17 +620,17 @@ public class GameConfig
         page--;
         var list = new List<GameEventSysConfig>();
         int pageSize = 13;
-        int right;
+        int count;
         for (int i = 0; i < gameEventSysList.Count; i++)
         {
             list.Add(gameEventSysList[i]);
         }
-        right = list.Count - page * pageSize;
-        if(right > pageSize)
+        count = list.Count - page * pageSize;
+        if(count > pageSize)
         {
-            right = pageSize;
+            count = pageSize;
         }
-        list = list.GetRange(page * pageSize, right);
+        list = list.GetRange(page * pageSize, count);
         return list;
     }
     #endregion

@@ -18,7 +18,7 @@ public class ZipHelper
         }
         else
         {
-            byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString.ToString());
+            byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString);
             return System.Convert.ToBase64String(Compress(rawData));
         }
     }
@@ -53,7 +53,7 @@ public class ZipHelper
         }
         else
         {
-            byte[] zippedData = System.Convert.FromBase64String(zippedString.ToString());
+            byte[] zippedData = System.Convert.FromBase64String(zippedString);
             return System.Text.Encoding.UTF8.GetString(Decompress(zippedData));
         }
     }

@@ -1196,7 +1196,7 @@ public class DataManager
             case BoxType.士兵5:
             case BoxType.士兵6:
                 audioType = 2;
-                int soliderLv = (int)boxType - 10;
+                int soliderLv = (int)boxType - (int)BoxType.士兵;
                 if(soliderLv == 0)
                 {
                     AddAllSoliderNum(mapTable.hero);
@@ -1322,16 +1322,16 @@ public class DataManager
         mapTable.totlaLuckyDrawNum = 0;
         mapTable.luckyDrawNum = 0;
         mapTable.boxs.Clear();
-        List<int> tmpLinshi = new List<int>();
+        List<int> boxTypes = new List<int>();
         for (int i = 0; i < 25; i++)
         {
-            tmpLinshi.Add(i + 1);
+            boxTypes.Add(i + 1);
         }
         for (int i = 0; i < 25; i++)
         {
-            int point = UnityEngine.Random.Range(0, tmpLinshi.Count);
-            mapTable.boxs.Add(tmpLinshi[point]);
-            tmpLinshi.RemoveAt(point);
+            int point = UnityEngine.Random.Range(0, boxTypes.Count);
+            mapTable.boxs.Add(boxTypes[point]);
+            boxTypes.RemoveAt(point);
         }
 
     }
@@ -1748,7 +1748,7 @@ public class DataManager
             title = string.Format("探索了附近,占领了一个金矿;\n每日可获得[color=#{0}]1000[/color][color=#{1}]铜钱[/color]", "FEFE00", "D9C921");
         }
         //士兵招募
-        else if ((int)tileInfo.g >= 21 && (int)tileInfo.g <= 26)
+        else if (tileInfo.g >= EvdeRoEvent.河流城镇 && tileInfo.g <= EvdeRoEvent.Lv6怪)
         {
             audioType = 2;
             HeroTable enemy = userData.GetEnemyHeroTable(tileInfo.id);
@@ -1935,21 +1935,21 @@ public class DataManager
 
 
         //如果是复杂地形增加额外文案
-        int thinkNum = 0;
+        int terrainCost = 0;
         if (userData.IsSeaTerrain(tileInfo.id))
         {
-            thinkNum = userData.GetSeaTerrainCost();
+            terrainCost = userData.GetSeaTerrainCost();
         }
         else if (userData.IsBadTerrain(tileInfo.id))
         {
-            thinkNum = userData.GetBadTerrainCost();
+            terrainCost = userData.GetBadTerrainCost();
         }
-        if (thinkNum > 0)
+        if (terrainCost > 0)
         {
-            HeroReinforce(thinkNum);
+            HeroReinforce(terrainCost);
             TerrainSysConfig sysConfig = gameConfig.GetTerrainSysConfigBySysId(tileInfo.t);
           
-            title += ("\n[color=#F22425]" + string.Format(sysConfig.desc, thinkNum) + "[/color]");
+            title += ("\n[color=#F22425]" + string.Format(sysConfig.desc, terrainCost) + "[/color]");
         }
 
         MonoSingleton<AudioManager>.Instance.PlayByType(audioType);
@@ -2094,7 +2094,7 @@ public class DataManager
             {
                 continue;
             }
-            else if ((int)tileInfo.g >= 2000 && (int)tileInfo.g <= 3000)
+            else if (tileInfo.g >= EvdeRoEvent.枭城 && tileInfo.g <= EvdeRoEvent.邪恶帝国)
             {
                 continue;
             }
@@ -2188,8 +2188,8 @@ public class DataManager
         // 5.随机选择六个
         for (int i = 0; i < 6; i++)
         {
-            TileInfo newSoldier = CreateStyleTile(list1, EvdeRoEvent.Lv6怪);
-            CreateSolider_New(newSoldier);
+            TileInfo soliderTile = CreateStyleTile(list1, EvdeRoEvent.Lv6怪);
+            CreateSolider_New(soliderTile);
         }
         // 6.随机选择剧院
         CreateStyleTile(list1, EvdeRoEvent.戏班);
@@ -2950,7 +2950,7 @@ public class DataManager
         for (int i = 0; i < mapTable.tiles.Count; i++)
         {
             TileInfo tileInfo = mapTable.tiles[i];
-            if ((int)tileInfo.g >= 21 && (int)tileInfo.g <= 26 || (int)tileInfo.g >= 2000 && (int)tileInfo.g <= 3000)
+            if (tileInfo.g >= EvdeRoEvent.河流城镇 && tileInfo.g <= EvdeRoEvent.Lv6怪 || tileInfo.g >= EvdeRoEvent.枭城 && tileInfo.g <= EvdeRoEvent.邪恶帝国)
             {
                 CreateSolider_New(tileInfo);
             }
@@ -3349,7 +3349,7 @@ public class DataManager
     private static void AddKnowledge(HeroTable heroTable, int value)
     {
         heroTable.knowledge = heroTable.knowledge + value;
-        int tmp = userData.GetKnowledge(value);
+        int tmp = userData.GetMagicValueByKnowledge(value);
         RecoverMagicValue(heroTable, tmp, true, false);
     }
 
@@ -3815,7 +3815,7 @@ public class DataManager
     private static List<SoliderInfo_Fight> CreateSoliders_Fight(HeroTable table, Camp camp)
     {
         List<SoliderInfo> soliders = table.soliders;
-        List<SoliderInfo_Fight> enemys = new List<SoliderInfo_Fight>();
+        List<SoliderInfo_Fight> fightSoliders = new List<SoliderInfo_Fight>();
         int lucky = userData.GetLucky(table);
         for (int i = 0; i < soliders.Count; i++)
         {
@@ -3823,7 +3823,7 @@ public class DataManager
             if (soliderInfo.num > 0)
             {
                 SoliderInfo_Fight info = new SoliderInfo_Fight();
-                enemys.Add(info);
+                fightSoliders.Add(info);
                 int morale = userData.GetSoliderMorale(table, soliderInfo);
                 info.morale = morale;
                 info.lucky = lucky;
@@ -3854,7 +3854,7 @@ public class DataManager
                 info.damageMax = userData.GetSoliderDamageMax(table, soliderInfo);
             }
         }
-        return enemys;
+        return fightSoliders;
     }
     
     public static void UseMagic(int useMagicId, int tileId)
@@ -3914,7 +3914,7 @@ public class DataManager
         {
             return;
         }
-        if ((int)tileInfo.g >= 20 && (int)tileInfo.g <= 26 || (int)tileInfo.g >= 2000 && (int)tileInfo.g <= 3000 || tileInfo.g == EvdeRoEvent.流放者 || tileInfo.g == EvdeRoEvent.飞毛腿)
+        if ((int)tileInfo.g >= 20 && (int)tileInfo.g <= 26 || tileInfo.g >= EvdeRoEvent.枭城 && tileInfo.g <= EvdeRoEvent.邪恶帝国 || tileInfo.g == EvdeRoEvent.流放者 || tileInfo.g == EvdeRoEvent.飞毛腿)
         {
             //流放者流放特殊
             if (tileInfo.g == EvdeRoEvent.流放者)
@@ -4563,7 +4563,7 @@ public class DataManager
                 }
                 else if (field.FieldType.FullName == "HeroTable")
                 {
-                    TransformAnti_JsonData((JsonData) tmpJsonData, (HeroTable)field.GetValue(t));
+                    TransformAnti_JsonData(tmpJsonData, (HeroTable)field.GetValue(t));
                 }
             }
         }

@@ -74,8 +74,7 @@ namespace EvdeRo
             long nowTime = Utility.GetNowTime(false);
             int randomNum = Random.Range(1, 100000);
 
-            deviceIdFlag = string.Format("{0}_{1}_{2}", deviceIdFlag, nowTime, randomNum);
-            return deviceIdFlag;
+            return string.Format("{0}_{1}_{2}", deviceIdFlag, nowTime, randomNum);
         }
     }
 }

@@ -127,7 +127,7 @@ public class GButton_BigMap : GButton
         {
             MonoSingleton<AudioManager>.Instance.PlayClick();
             DataManager.ExitGame();
-            MonoSingleton<UIManager>.Instance.HideView(BaseView.BigMap).ShowView<ReportDataView, int>(BaseView.Main, BaseView.ReportData, 1);
+            MonoSingleton<UIManager>.Instance.HideView(BaseView.BigMap).ShowView<ReportDataView, int>(BaseView.Main, BaseView.ReportData, ReportDataView.gameData);
         }, this);
     }
 
@@ -343,7 +343,7 @@ public class GButton_BigMap : GButton
         }
         else
         {
-            if (DataManager.userData.IsQuotation(tileId))
+            if (DataManager.userData.IsCopperMine(tileId))
             {
                 MonoSingleton<AudioManager>.Instance.PlayClick3();
                 if(!DataManager.userData.DoMining())

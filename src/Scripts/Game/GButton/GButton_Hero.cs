@@ -330,7 +330,7 @@ public class GButton_Hero:GButton
             MonoSingleton<UIManager>.Instance.ShowView<RankSortView>(BaseView.Main, BaseView.RankSort).Fresh();
         }else if(DataManager.userData.DataHero(heroTable))
         {
-            MonoSingleton<UIManager>.Instance.ShowView<ReportDataView,int>(BaseView.Main, BaseView.ReportData,3);
+            MonoSingleton<UIManager>.Instance.ShowView<ReportDataView,int>(BaseView.Main, BaseView.ReportData,ReportDataView.highGameData);
         }else if(DataManager.userData.FailerHero(heroTable))
         {
             MonoSingleton<UIManager>.Instance.ShowView<HerosView>(BaseView.Main, BaseView.Heros);

@@ -181,7 +181,7 @@ public class GButton_Heros : GButton
     private void OnData()
     {
         MonoSingleton<AudioManager>.Instance.PlayClick();
-        MonoSingleton<UIManager>.Instance.HideView(BaseView.Heros).ShowView<ReportDataView, int>(BaseView.Main, BaseView.ReportData, 3);
+        MonoSingleton<UIManager>.Instance.HideView(BaseView.Heros).ShowView<ReportDataView, int>(BaseView.Main, BaseView.ReportData, ReportDataView.highGameData);
     }
 
     #endregion

@@ -894,7 +894,7 @@ public class UserData : BaseData {
                 //GameOver
                 DataManager.ExitGame();
                 //提交数据到服务器
-                MonoSingleton<UIManager>.Instance.ShowView<ReportDataView, int>(BaseView.Main, BaseView.ReportData, 1);
+                MonoSingleton<UIManager>.Instance.ShowView<ReportDataView, int>(BaseView.Main, BaseView.ReportData, ReportDataView.gameData);
             }
         } else {
             MonoSingleton<UIManager>.Instance.ShowView<BigMapView>(BaseView.Main, BaseView.BigMap);
@@ -1168,19 +1168,19 @@ public class UserData : BaseData {
         if (solider == null) {
             return null;
         }
-        List<SoliderInfo> heroes = hero.soliders;
-        int heroIndex = heroes.IndexOf(solider);
-        if (heroIndex == -1) {
+        List<SoliderInfo> soliders = hero.soliders;
+        int soliderIndex = soliders.IndexOf(solider);
+        if (soliderIndex == -1) {
             return null;
         }
-        int nextIndex = heroIndex + page;
+        int nextIndex = soliderIndex + page;
         if (nextIndex < 0) {
-            nextIndex += heroes.Count;
+            nextIndex += soliders.Count;
         }
-        if (nextIndex >= heroes.Count) {
-            nextIndex -= heroes.Count;
+        if (nextIndex >= soliders.Count) {
+            nextIndex -= soliders.Count;
         }
-        SoliderInfo nextSolider = heroes[nextIndex];
+        SoliderInfo nextSolider = soliders[nextIndex];
         if (solider.id == nextSolider.id) {
             return null;
         }
@@ -1483,14 +1483,14 @@ public class UserData : BaseData {
 
     public int GetMaxMagicValue(HeroTable heroTable) {
         int knowledge = GetKnowledge(heroTable);
-        int maxMagicValue = GetKnowledge(knowledge);
+        int maxMagicValue = GetMagicValueByKnowledge(knowledge);
         if (maxMagicValue > 999) {
             maxMagicValue = 999;
         }
         return maxMagicValue;
     }
 
-    public int GetKnowledge(int knowledge) {
+    public int GetMagicValueByKnowledge(int knowledge) {
         return knowledge * 10;
     }
 
@@ -1533,9 +1533,9 @@ public class UserData : BaseData {
     }
 
     public int GetSoliderUpLevelCostGold(HeroTable heroTable, SoliderInfo soliderInfo) {
-        var configB = DataManager.gameConfig.GetSoliderConfigBySysId(soliderInfo.sysId);
-        int leveledB = soliderInfo.level + 1;
-        int gold = configB.production * configB.price * leveledB * configB.level;
+        var config = DataManager.gameConfig.GetSoliderConfigBySysId(soliderInfo.sysId);
+        int nextLevel = soliderInfo.level + 1;
+        int gold = config.production * config.price * nextLevel * config.level;
         int value = GetScienceValue(ScienceType.缩减);
         if (value > 0) {
             int scienceCutGold = gold * value / 100;
@@ -2043,7 +2043,7 @@ public class UserData : BaseData {
         if (info == null) {
             return false;
         }
-        if ((int)info.t >= 11 && (int)info.t <= 13) {
+        if (info.t >= Terrain.雪地 && info.t <= Terrain.沼泽) {
             return true;
         }
         return false;
@@ -2084,11 +2084,11 @@ public class UserData : BaseData {
             return 0;
         }
 
-        int value2 = GetTalentValue(mapTable.hero, TalentType.精练);
+        int addValue = GetTalentValue(mapTable.hero, TalentType.精练);
         if (MoreExp()) {
-            value2 += 100;
+            addValue += 100;
         }
-        exp = CalcAddValue(exp, value2);
+        exp = CalcAddValue(exp, addValue);
         if (exp > 999999) {
             exp = 999999;
         }
@@ -2529,7 +2529,7 @@ public class UserData : BaseData {
     /// </summary>
     /// <param name="tileId"></param>
     /// <returns></returns>
-    public bool IsQuotation(int tileId) {
+    public bool IsCopperMine(int tileId) {
         TileInfo info = GetTileById(tileId);
         if (info == null) {
             return false;
@@ -2741,14 +2741,14 @@ public class UserData : BaseData {
         int speed = GetSoliderSpeed(info);
 
         //士气
-        int value = GetSoliderMorale(info);
-        string color2 = DataManager.gameConfig.GetMoralAndLuckyQualityColor(value);
-        string desc2 = DataManager.gameConfig.GetMoralAndLuckyDesc(value);
+        int morale = GetSoliderMorale(info);
+        string moraleColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(morale);
+        string moraleDesc = DataManager.gameConfig.GetMoralAndLuckyDesc(morale);
 
         //运气
         int lucky = GetSoliderLucky(info);
-        string color3 = DataManager.gameConfig.GetMoralAndLuckyQualityColor(lucky);
-        string desc3 = DataManager.gameConfig.GetMoralAndLuckyDesc(lucky);
+        string luckyColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(lucky);
+        string luckyDesc = DataManager.gameConfig.GetMoralAndLuckyDesc(lucky);
 
         desc.Append("[color=#" + color + "]" + config.name + "[/color]" + tag + "\n");
         desc.Append("[color=#" + pcolor + "]阵营[/color]:" + config.race + "\n");
@@ -2759,8 +2759,8 @@ public class UserData : BaseData {
         desc.Append($"[color=#{pcolor}]伤害[/color]:{damageMin}~{damageMax}\n");
         desc.Append($"[color=#{pcolor}]速度[/color]:{speed}\n");
         
-        desc.Append("[color=#" + pcolor + "]勇气[/color]:[color=#" + color2 + "]" + desc2 + "[/color]\n");
-        desc.Append("[color=#" + pcolor + "]运气[/color]:[color=#" + color3 + "]" + desc3 + "[/color]");
+        desc.Append("[color=#" + pcolor + "]勇气[/color]:[color=#" + moraleColor + "]" + moraleDesc + "[/color]\n");
+        desc.Append("[color=#" + pcolor + "]运气[/color]:[color=#" + luckyColor + "]" + luckyDesc + "[/color]");
         return desc.ToString();
     }
 
@@ -2787,14 +2787,14 @@ public class UserData : BaseData {
 
 
             //士气
-            int value = GetSoliderMorale(table, solider);
-            string color2 = DataManager.gameConfig.GetMoralAndLuckyQualityColor(value);
-            string desc2 = DataManager.gameConfig.GetMoralAndLuckyDesc(value);
+            int morale = GetSoliderMorale(table, solider);
+            string moraleColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(morale);
+            string moraleDesc = DataManager.gameConfig.GetMoralAndLuckyDesc(morale);
 
             //运气
             int lucky = GetLucky(table);
-            string color3 = DataManager.gameConfig.GetMoralAndLuckyQualityColor(lucky);
-            string desc3 = DataManager.gameConfig.GetMoralAndLuckyDesc(lucky);
+            string luckyColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(lucky);
+            string luckyDesc = DataManager.gameConfig.GetMoralAndLuckyDesc(lucky);
 
             desc.Append("[color=#" + color + "]" + config.name + "[/color]" + tag + "\n");
             desc.Append("[color=#" + pcolor + "]阵营[/color]:" + config.race + "\n");
@@ -2805,8 +2805,8 @@ public class UserData : BaseData {
             desc.Append($"[color=#{pcolor}]伤害[/color]:{damageMin}~{damageMax}\n");
             desc.Append($"[color=#{pcolor}]速度[/color]:{speed}\n");
 
-            desc.Append("[color=#" + pcolor + "]勇气[/color]:[color=#" + color2 + "]" + desc2 + "[/color]\n");
-            desc.Append("[color=#" + pcolor + "]运气[/color]:[color=#" + color3 + "]" + desc3 + "[/color]");
+            desc.Append("[color=#" + pcolor + "]勇气[/color]:[color=#" + moraleColor + "]" + moraleDesc + "[/color]\n");
+            desc.Append("[color=#" + pcolor + "]运气[/color]:[color=#" + luckyColor + "]" + luckyDesc + "[/color]");
         }
         return desc.ToString();
     }
@@ -2838,14 +2838,14 @@ public class UserData : BaseData {
         int speed = config.speed;
 
         //士气
-        int value = 0;
-        string color2 = DataManager.gameConfig.GetMoralAndLuckyQualityColor(value);
-        string desc2 = DataManager.gameConfig.GetMoralAndLuckyDesc(value);
+        int morale = 0;
+        string moraleColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(morale);
+        string moraleDesc = DataManager.gameConfig.GetMoralAndLuckyDesc(morale);
 
         //运气
         int lucky = 0;
-        string color3 = DataManager.gameConfig.GetMoralAndLuckyQualityColor(lucky);
-        string desc3 = DataManager.gameConfig.GetMoralAndLuckyDesc(lucky);
+        string luckyColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(lucky);
+        string luckyDesc = DataManager.gameConfig.GetMoralAndLuckyDesc(lucky);
 
         desc.Append("[color=#" + color + "]" + config.name + "[/color]\n");
         desc.Append("[color=#" + pcolor + "]阵营[/color]:" + config.race + "\n");
@@ -2856,8 +2856,8 @@ public class UserData : BaseData {
         desc.Append($"[color=#{pcolor}]伤害[/color]:{damageMin}~{damageMax}\n");
         desc.Append($"[color=#{pcolor}]速度[/color]:{speed}\n");
 
-        desc.Append("[color=#" + pcolor + "]勇气[/color]:[color=#" + color2 + "]" + desc2 + "[/color]\n");
-        desc.Append("[color=#" + pcolor + "]运气[/color]:[color=#" + color3 + "]" + desc3 + "[/color]");
+        desc.Append("[color=#" + pcolor + "]勇气[/color]:[color=#" + moraleColor + "]" + moraleDesc + "[/color]\n");
+        desc.Append("[color=#" + pcolor + "]运气[/color]:[color=#" + luckyColor + "]" + luckyDesc + "[/color]");
         return desc.ToString();
     }
 
@@ -2952,11 +2952,11 @@ public class UserData : BaseData {
             if (table.soliders == null || table.soliders.Count == 0) {
                 return DataManager.gameConfig.GetQualityColor(1);
             }
-            int levelB = DataManager.gameConfig.GetSoliderConfigBySysId(table.soliders[0].sysId).level;
-            return DataManager.gameConfig.GetQualityColor(levelB);
+            int level = DataManager.gameConfig.GetSoliderConfigBySysId(table.soliders[0].sysId).level;
+            return DataManager.gameConfig.GetQualityColor(level);
         } else {
-            int levelB = GetHighPropertyGrow(table);
-            return DataManager.gameConfig.GetPropertyGrowColor(levelB);
+            int grow = GetHighPropertyGrow(table);
+            return DataManager.gameConfig.GetPropertyGrowColor(grow);
         }
     }
 

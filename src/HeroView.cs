@@ -135,7 +135,7 @@ public class HeroView : BaseView
 
         var knowlege = DataManager.userData.GetKnowledge(heroTable);
         var knowlegeGrow = DataManager.userData.GetKnowledgeGrow(heroTable);
-        var bagict = DataManager.userData.GetMaxMagicValue(heroTable);
+        var maxMagicValue = DataManager.userData.GetMaxMagicValue(heroTable);
         soliders[4].FreshText(UIManager.SetTextStyle_36_60(
                 "知识",
                 $"{knowlege}",
@@ -146,7 +146,7 @@ public class HeroView : BaseView
                 $"({knowlegeGrow})",
                 DataManager.gameConfig.GetPropertyGrowColor(knowlegeGrow))
         )
-            .FreshDesc($"[color=#{"D9C921"}]最大法力值[/color][color=#{"02E702"}]+{bagict}[/color]\n英雄[color=#{"D9C921"}]知识成长[/color]:每级[color=#{"D9C921"}]知识[/color][color=#{"02E702"}]+{knowlegeGrow}[/color]");
+            .FreshDesc($"[color=#{"D9C921"}]最大法力值[/color][color=#{"02E702"}]+{maxMagicValue}[/color]\n英雄[color=#{"D9C921"}]知识成长[/color]:每级[color=#{"D9C921"}]知识[/color][color=#{"02E702"}]+{knowlegeGrow}[/color]");
         MainView.Instance.OnAdd(4);
 
         FreshMagicValue();

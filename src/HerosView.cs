@@ -36,7 +36,7 @@ public class HerosView : BaseView {
         heros[heros.Length - 3].BindRank();
         heros[heros.Length - 2].BindData();
         if (Utility.IsEditor()) {
-            heros[heros.Length - 9].BingEmail();
+            heros[heros.Length - 9].BindEmail();
             heros[heros.Length - 10].BindDaily();
         }
     }
@@ -74,10 +74,10 @@ public class HerosView : BaseView {
 
         int count = 1;
         for (int i = 5; i < 10; i++) {
-            int gobId = count + 10000;
-            MapGoOnTable mapGoOnTable = DataManager.userData.GetMapGoOnTableBySysId(gobId);
+            int heroCustomSysId = count + 10000;
+            MapGoOnTable mapGoOnTable = DataManager.userData.GetMapGoOnTableBySysId(heroCustomSysId);
 
-            heros[i].FreshCustomHero(mapGoOnTable, gobId);
+            heros[i].FreshCustomHero(mapGoOnTable, heroCustomSysId);
             count++;
         }
 

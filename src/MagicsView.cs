@@ -74,23 +74,23 @@ public class MagicsView : BaseView
         magics[magics.Length - 5].BindReturn(heroTable);
         magics[magics.Length - 3].BindReturnMain();
         
-        var totalPage = heroTable.magics.Count;
+        var count = heroTable.magics.Count;
         
-        if (totalPage > 25) {
-            int num_Page = totalPage / 25 + 1;
-            if (totalPage % 25 == 0) {
-                num_Page -= 1;
+        if (count > 25) {
+            int totalPage = count / 25 + 1;
+            if (count % 25 == 0) {
+                totalPage -= 1;
             }
             var beforePage = page - 1;
             if (beforePage < 1) {
-                beforePage = beforePage + num_Page;
+                beforePage = beforePage + totalPage;
             }
             var afterPage = page + 1;
-            if (afterPage > num_Page) {
-                afterPage = afterPage - num_Page;
+            if (afterPage > totalPage) {
+                afterPage = afterPage - totalPage;
             }
-            magics[magics.Length - 4].BindPageMagics(heroTable, "上一页", beforePage, num_Page);
-            magics[magics.Length - 2].BindPageMagics(heroTable, "下一页", afterPage, num_Page);
+            magics[magics.Length - 4].BindPageMagics(heroTable, "上一页", beforePage, totalPage);
+            magics[magics.Length - 2].BindPageMagics(heroTable, "下一页", afterPage, totalPage);
 
         }
         else {

@@ -109,8 +109,8 @@ public class GButton_RankSort : GButton
         this.rankData = rankData;
         touchable = false;
 
-        string playerName = ((JsonData)rankData["playerName"]).ToString();
-        string value = ((JsonData)rankData["value"]).ToString();
+        string playerName = rankData["playerName"].ToString();
+        string value = rankData["value"].ToString();
 
         string hexColorStr = GetRankColor(rank);
         rankGTextField.text = $"{rank}";
@@ -119,7 +119,7 @@ public class GButton_RankSort : GButton
 
         showTransition.Play();
 
-        string playerId = ((JsonData)rankData["playerId"]).ToString();
+        string playerId = rankData["playerId"].ToString();
         woGTextField.visible = DataManager.userData.GetPlayerIdStr() == playerId;
     }
 

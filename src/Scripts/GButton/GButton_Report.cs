@@ -54,25 +54,25 @@ public class GButton_Report : GButton
 
         bool numAction = true;
         string msg = null;
-        if (type == 3)
+        if (type == BigMapView.getExp)
         {
             //经验
             msg = "经验";
             FreshText(msg, 0);
         }
-        if (type == 1)
+        if (type == BigMapView.getGold)
         {
             //铜钱
             msg = "铜钱";
             FreshText(msg, 0);
         }
-        else if (type == 4)
+        else if (type == BigMapView.getDiamond)
         {
             //玉石
             msg = "玉石";
             FreshText(msg, 0);
         }
-        else if (type == 5)
+        else if (type == BigMapView.getTreasure)
         {
             //宝物
             numAction = false;

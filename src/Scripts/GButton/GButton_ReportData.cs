@@ -191,7 +191,7 @@ public class GButton_ReportData : GButton
     private void OnTotalView()
     {
         MonoSingleton<AudioManager>.Instance.PlaySwitch();
-        EventCenter.Broadcast<int>(GameEvent.ReportDataChange, 2);
+        EventCenter.Broadcast<int>(GameEvent.ReportDataChange, ReportDataView.totalGameData);
     }
 
     public void BindHighView()
@@ -206,6 +206,6 @@ public class GButton_ReportData : GButton
     private void OnHighView()
     {
         MonoSingleton<AudioManager>.Instance.PlaySwitch();
-        EventCenter.Broadcast<int>(GameEvent.ReportDataChange, 3);
+        EventCenter.Broadcast<int>(GameEvent.ReportDataChange, ReportDataView.highGameData);
     }
 }

@@ -187,13 +187,13 @@ public class SoliderView : BaseView
         }
 
         // 基础属性
-        int mahHP = DataManager.userData.GetSoliderMaxHP(heroTable, soliderInfo);
+        int maxHP = DataManager.userData.GetSoliderMaxHP(heroTable, soliderInfo);
         int attack = DataManager.userData.GetSoliderAttack(heroTable, soliderInfo);
         int def = DataManager.userData.GetSoliderDef(heroTable, soliderInfo);
         int dmgMin = DataManager.userData.GetSoliderDamageMin(heroTable, soliderInfo);
         int dmgMax = DataManager.userData.GetSoliderDamageMax(heroTable, soliderInfo);
 
-        descripts[5].FreshText(UIManager.SetTextStyle_36_60("生命值", string.Format("{0}", mahHP), "D9C921"));
+        descripts[5].FreshText(UIManager.SetTextStyle_36_60("生命值", string.Format("{0}", maxHP), "D9C921"));
 
         int attackAdd = DataManager.userData.CalcAttackAdd(attack);
         descripts[6].FreshText(UIManager.SetTextStyle_36_60("攻击", string.Format("{0}", attack), "D9C921")).FreshDesc(string.Format("队伍造成的[color=#{0}]基础伤害[/color]增加[color=#{1}]{2}%[/color]", "D9C921", "02E702", attackAdd));
@@ -206,13 +206,13 @@ public class SoliderView : BaseView
         descripts[8].FreshText(UIManager.SetTextStyle_36_60("最小伤害", string.Format("{0}", dmgMin), "D9C921"));
         descripts[9].FreshText(UIManager.SetTextStyle_36_60("最大伤害", string.Format("{0}", dmgMax), "D9C921"));
 
-        int power = DataManager.userData.GetSoliderPower(mahHP, attack, def, dmgMin, dmgMax);
+        int power = DataManager.userData.GetSoliderPower(maxHP, attack, def, dmgMin, dmgMax);
         descripts[10].FreshText(UIManager.SetTextStyle_36_60("单兵力", string.Format("{0}", power), "D9C921"));
 
         int speed = DataManager.userData.GetSoliderSpeed(heroTable, soliderInfo);
         string speedDesc = DataManager.gameConfig.GetSpeedDesc(speed);
-        string speedMoneyColor = DataManager.gameConfig.GetSpeedQualityColor(speed);
-        descripts[11].FreshText(UIManager.SetTextStyle_36_60("速度", string.Format("{0}", speed), "D9C921", tags: speedDesc ?? "", tagsColor: speedMoneyColor));
+        string speedColor = DataManager.gameConfig.GetSpeedQualityColor(speed);
+        descripts[11].FreshText(UIManager.SetTextStyle_36_60("速度", string.Format("{0}", speed), "D9C921", tags: speedDesc ?? "", tagsColor: speedColor));
 
         int morale = DataManager.userData.GetSoliderMorale(heroTable, soliderInfo);
         string moraleColor = DataManager.gameConfig.GetMoralAndLuckyQualityColor(morale);

@@ -65,17 +65,17 @@ public class TreasuresView : BaseView
             }
         }
         // 这里走个内存获取, 做到排序
-        List<int> treasures = DataManager.userData.GetTreasures(heroTable, page);
+        List<int> treasureIds = DataManager.userData.GetTreasures(heroTable, page);
 
         for (int i = 0; i < 25; i++)
         {
-            if (i >= treasures.Count)
+            if (i >= treasureIds.Count)
             {
                 this.treasures[i].Hide();
             }
             else
             {
-                this.treasures[i].FreshTreasure(treasures[i]);
+                this.treasures[i].FreshTreasure(treasureIds[i]);
             }
         }
         // 翻页数据

@@ -50,8 +50,8 @@ public class FightArrayView : BaseView
         bool look = DataManager.userData.LookEnemyArray();
         for (int i = 0; i < eTable.sites.Count; i++)
         {
-            int num = look ? eTable.sites[i] : 0;
-            soliders[i].FreshSoliderInfo(eTable, num);
+            int soliderId = look ? eTable.sites[i] : 0;
+            soliders[i].FreshSoliderInfo(eTable, soliderId);
         }
         for (int i = soliders.Length - 15; i < soliders.Length - 5; i++)
         {
@@ -63,8 +63,8 @@ public class FightArrayView : BaseView
     private void OnSoliderSiteChange(int site)
     {
         HeroTable table = DataManager.userData.GetMapHero();
-        int num = table.sites[site];
+        int soliderId = table.sites[site];
         int index = soliders.Length - 6 - site;
-        soliders[index].FreshSoliderInfo(table, num);
+        soliders[index].FreshSoliderInfo(table, soliderId);
     }
 }

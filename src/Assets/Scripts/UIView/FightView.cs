@@ -27,18 +27,18 @@ public class FightView : BaseView
     public override void SetView(GComponent view)
     {
         base.SetView(view);
-        var ns = tileGList.GetChildren();
-        var ks = moveGList.GetChildren();
-        var gs = attackGList.GetChildren();
-        var cs = standGList.GetChildren();
-        fights = new GButton_Fight[ns.Length];
-        for (int i = 0; i < ns.Length; i++)
+        var tileGObjects = tileGList.GetChildren();
+        var moveGObjects = moveGList.GetChildren();
+        var attackGObjects = attackGList.GetChildren();
+        var standGObjects = standGList.GetChildren();
+        fights = new GButton_Fight[tileGObjects.Length];
+        for (int i = 0; i < tileGObjects.Length; i++)
         {
-            fights[i] = ns[i] as GButton_Fight;
+            fights[i] = tileGObjects[i] as GButton_Fight;
             fights[i].SetId(i);
             if (i < 25)
             {
-                fights[i].SetForeGObject(ks[i], gs[i], cs[i]);
+                fights[i].SetForeGObject(moveGObjects[i], attackGObjects[i], standGObjects[i]);
             }
         }
         //切换回合
@@ -88,7 +88,7 @@ public class FightView : BaseView
         AudioManager.Instance.PlayFightMusic();
         isSettlement = false;
         FreshTitle();
-        fights[fights.Length - 5].BingSurrender();
+        fights[fights.Length - 5].BindSurrender();
         fights[fights.Length - 4].FreshRound();
         fights[fights.Length - 3].BindDayDesc();
         fights[fights.Length - 2].BindLook();

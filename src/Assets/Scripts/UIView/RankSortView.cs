@@ -134,7 +134,7 @@ public class RankSortView : BaseView
         string playerID = DataManager.userData.GetPlayerIdStr();
         for (int i = 0; i < rankData.Count; i++)
         {
-            if (((JsonData)rankData[i]["playerId"]).ToString() == playerID)
+            if (rankData[i]["playerId"].ToString() == playerID)
             {
                 myRank = i + 1;
                 break;

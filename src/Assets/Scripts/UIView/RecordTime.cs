@@ -52,7 +52,7 @@ public class RecordTime : MonoBehaviour
             if (savetime >= interval)
             {
                 savetime -= interval;
-                totaltime += 10;
+                totaltime += interval;
                 DBManager.SetGameTime((int)totaltime);
             }
         }

@@ -223,10 +223,10 @@ public class GButton_BigMap : GButton
         touchable = true;
         titleGTextField.visible = false;
         _titleObject.visible = true;
-        var gameDay = DataManager.userData.GetYear();
+        var year = DataManager.userData.GetYear();
         var day = DataManager.userData.GetDay();
         var todayTitle = DataManager.userData.DayEventName();
-        _titleObject.text = UIManager.SetTextStyle_60_36(todayTitle, string.Format("{0}年{1}天", gameDay, day), "D9C921", "FFFFFF", "", "FFFFFF", "", "FFFFFF");
+        _titleObject.text = UIManager.SetTextStyle_60_36(todayTitle, string.Format("{0}年{1}天", year, day), "D9C921", "FFFFFF", "", "FFFFFF", "", "FFFFFF");
 
         tileGTextField.visible = true;
         tileGTextField.text = DataManager.userData.GetDayLuckyFullDescOnlyName();

@@ -13,13 +13,13 @@ public class GButton_BigPoint : GButton
     private GTextField titleGTextField;
     private BigPointConfig config;
 
-    private static void OnSelected(GButton_BigPoint talentGet)
+    private static void OnSelected(GButton_BigPoint bigPoint)
     {
         if (selectedBigPoint != null)
         {
             selectedBigPoint.UnSelected();
         }
-        selectedBigPoint = talentGet;
+        selectedBigPoint = bigPoint;
         selectedBigPoint.Selected();
     }
 

@@ -151,15 +151,15 @@ public class GButton_MagicSelect : GButton
         touchable = true;
 
         int magicVal = (int)DataManager.userData.GetMapHero().magicValue;//英雄当前法力值
-        int cardVal = 0;
+        int magicCost = 0;
         if (_magicId != 0)
         {
             MagicSysConfig config = DataManager.gameConfig.GetMagicSysConfigBySysId(magicId);
-            cardVal = DataManager.userData.GetMagicCost(_magicId);//施法消耗值
+            magicCost = DataManager.userData.GetMagicCost(_magicId);//施法消耗值
         }
 
-        string color =(magicVal >= cardVal)? UIManager.colorGreen: UIManager.colorRed;
-        titleGTextField.text = UIManager.SetTextStyle_60_36("施法", string.Format("[color=#{0}]{1}[/color]/{2}", color,  magicVal, cardVal), "D9C921", "FFFFFF", "", "FFFFFF", "", "FFFFFF");
+        string color =(magicVal >= magicCost)? UIManager.colorGreen: UIManager.colorRed;
+        titleGTextField.text = UIManager.SetTextStyle_60_36("施法", string.Format("[color=#{0}]{1}[/color]/{2}", color,  magicVal, magicCost), "D9C921", "FFFFFF", "", "FFFFFF", "", "FFFFFF");
         onClick.Add(OnUseMagic);
     }
 
@@ -175,9 +175,9 @@ public class GButton_MagicSelect : GButton
 
             int magicVal = (int)DataManager.userData.GetMapHero().magicValue;//英雄当前法力值
             MagicSysConfig config = DataManager.gameConfig.GetMagicSysConfigBySysId(magicId);
-            int cardVal= DataManager.userData.GetMagicCost(magicId);//施法消耗值
+            int magicCost= DataManager.userData.GetMagicCost(magicId);//施法消耗值
              //足够施法
-            if (magicVal >= cardVal)
+            if (magicVal >= magicCost)
             {
                 ConfirmUseMagic();
       

@@ -278,7 +278,7 @@ public class GButton_Heros : GButton
 
     #region 消息邮件
 
-    public void BingEmail()
+    public void BindEmail()
     {
         touchable = true;
         titleGTextField.visible = true;

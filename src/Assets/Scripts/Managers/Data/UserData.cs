@@ -3223,7 +3223,7 @@ public class UserData : BaseData {
         string desc;
         if (value != 0) {
             if (isHas) {
-                desc = string.Format(magicSysConfig.desc, string.Format("{0}", value), string.Format("{0}", (int)(value / 2)), string.Format("{0}", (int)(value / 2)), string.Format("{0}", (int)(value / 8)), string.Format("{0}", (int)(value / 8)));
+                desc = string.Format(magicSysConfig.desc, string.Format("{0}", value), string.Format("{0}", value / 2), string.Format("{0}", value / 2), string.Format("{0}", value / 8), string.Format("{0}", value / 8));
             } else {
                 desc = string.Format(magicSysConfig.desc, string.Format("{0}", value));
             }
@@ -3661,7 +3661,7 @@ public class UserData : BaseData {
         Dictionary<int, SoliderInfo_Fight> tileMaps = GetSoliderInfo_FightMap();
 
         //需要二次移动。获取移动的范围，再调整站位
-        SoliderSysConfig configB = DataManager.gameConfig.GetSoliderConfigBySysId(info.sysId);
+        SoliderSysConfig config = DataManager.gameConfig.GetSoliderConfigBySysId(info.sysId);
         int tileX = GetTileX(info.preRoundStandId);
         int tileY = GetTileY(info.preRoundStandId);
         List<int> targets = new List<int>();
@@ -3669,7 +3669,7 @@ public class UserData : BaseData {
         if (info.standId != info.preRoundStandId) {
             targets.Add(info.preRoundStandId);
         }
-        if (Fly(configB.kind)) {
+        if (Fly(config.kind)) {
             //飞行单位可以瞬移到任意空白点
             for (int i = 0; i < 25; i++) {
                 if (!tileMaps.ContainsKey(i)) {
@@ -3724,12 +3724,12 @@ public class UserData : BaseData {
         int tileX = GetTileX(soliderInfo.standId);
         int tileY = GetTileY(soliderInfo.standId);
         List<SoliderInfo_Fight> result = new List<SoliderInfo_Fight>();
-        bool isNotHas = true;
+        bool meleeOnly = true;
         //士气死忠情况特殊处理(所有格子范围内)
         bool isMad = SoliderFightMod(soliderInfo);
         if (IsCanRemote(config, soliderInfo)) {
             int range = 1;
-            isNotHas = false;
+            meleeOnly = false;
             for (int i = tileY - range; i < tileY + range + 1; i++) {
                 for (int j = tileX - range; j < tileX + range + 1; j++) {
                     int tId = GetTileId(j, i);
@@ -3740,11 +3740,11 @@ public class UserData : BaseData {
                                 if (!TileInView(tileX, tileY, j, i, range)) {
                                     continue;
                                 }
-                                isNotHas = true;
+                                meleeOnly = true;
                                 break;
                             } else if (info.camp != soliderInfo.camp) {
                                 if (TileInView(tileX, tileY, j, i, range)) {
-                                    isNotHas = true;
+                                    meleeOnly = true;
                                     break;
                                 }
                             }
@@ -3753,7 +3753,7 @@ public class UserData : BaseData {
                 }
             }
             //风筝或无忧战斗情况下不受距离限制
-            if (!isNotHas) {
+            if (!meleeOnly) {
                 //上滑全图扫描
                 foreach (var item in tileMaps) {
                     if (isMad) { //死忠
@@ -3771,7 +3771,7 @@ public class UserData : BaseData {
             }
         }
 
-        if (isNotHas) {
+        if (meleeOnly) {
             int range = 1;
             for (int i = tileY - range; i < tileY + range + 1; i++) {
                 for (int j = tileX - range; j < tileX + range + 1; j++) {
@@ -4251,14 +4251,14 @@ public class UserData : BaseData {
         SoliderInfo_Fight tSolider = solider;
 
         int total = this.GetSoliderMaxHP(tSolider);//当前杂兵总血量
-        int tdieHP = (tSolider.num - 1) * total + tSolider.hp;
-        int oldDie = tSolider.num;
-        tdieHP += hp;
-        if (tdieHP < 0) {
-            tdieHP = 0;
+        int stackHp = (tSolider.num - 1) * total + tSolider.hp;
+        int oldNum = tSolider.num;
+        stackHp += hp;
+        if (stackHp < 0) {
+            stackHp = 0;
         }
         //触发死亡的检查
-        if (tdieHP == 0) {
+        if (stackHp == 0) {
             SoliderSysConfig config = DataManager.gameConfig.GetSoliderConfigBySysId(tSolider.sysId);
             if (config.immortal && !isMagic) { //不能是魔法攻击
                 //烈士
@@ -4352,11 +4352,11 @@ public class UserData : BaseData {
             CheckGameOver();
 
         } else if (total == 1) {  //当满血人数为1时（黑猪军专用） 
-            tSolider.num = tdieHP;
+            tSolider.num = stackHp;
             tSolider.hp = 1;
         } else {
-            tSolider.num = (int)(tdieHP / total) + 1;
-            int tempHP = tdieHP % total;
+            tSolider.num = stackHp / total + 1;
+            int tempHP = stackHp % total;
             tSolider.hp = tempHP;
             if (tempHP == 0) {
                 tSolider.num = tSolider.num - 1;
@@ -4372,7 +4372,7 @@ public class UserData : BaseData {
                 }
             }
         }
-        int dieNum = oldDie - tSolider.num;
+        int dieNum = oldNum - tSolider.num;
         tSolider.AddNumHp();
         return dieNum;
     }
@@ -4544,7 +4544,7 @@ public class UserData : BaseData {
         int damageMax = GetSoliderDamageMax(attacker);
         int def = GetSoliderDef(beAttacker);
         int bAttack = CalcAttackAdd(attack) - CalcDefReduce(def) + 100;
-        int bDefense = 100;
+        int damageRate = 100;
         if (DamageMin()) {
             damageMax = damageMin;
         } else if (DamageMax()) {
@@ -4561,10 +4561,10 @@ public class UserData : BaseData {
                     if (magicSysConfig.kinds[2] == MagicType.攻击) {
                         if (magicSysConfig.sysId == 205) {//龙鳞术 
                             if (configB.dragon) {
-                                bDefense += magicSysConfig.value;
+                                damageRate += magicSysConfig.value;
                             }
                         } else {
-                            bDefense += magicSysConfig.value;
+                            damageRate += magicSysConfig.value;
                         }
                     }
                 }
@@ -4584,58 +4584,58 @@ public class UserData : BaseData {
             if (magicSysConfig.kinds.Length >= 3) {
                 if (magicSysConfig.kinds[2] == MagicType.防御) {
                     if (magicSysConfig.kinds[1] == MagicType.减益) {
-                        bDefense += magicSysConfig.value;
+                        damageRate += magicSysConfig.value;
                     } else if (magicSysConfig.kinds[1] == MagicType.增益) {
-                        bDefense -= magicSysConfig.value;
+                        damageRate -= magicSysConfig.value;
                     }
                 }
             }
         }
 
         if (attacker.camp == Camp.棋手2) { //利器
-            bDefense += GetScienceValue(ScienceType.利器);
+            damageRate += GetScienceValue(ScienceType.利器);
         }
         if (beAttacker.camp == Camp.棋手2) { //坚甲
-            bDefense -= GetScienceValue(ScienceType.坚甲);
+            damageRate -= GetScienceValue(ScienceType.坚甲);
         }
 
         //远程需要增加射箭伤害
         if (!isMelee) {
-            bDefense = bDefense + GetRemoteAddDamage(attacker);
-            bDefense = bDefense - GetShieldRemoteReduceDamage(beAttacker);
+            damageRate = damageRate + GetRemoteAddDamage(attacker);
+            damageRate = damageRate - GetShieldRemoteReduceDamage(beAttacker);
         } else {
             if (configA.kind == SoliderKind.远程) {
                 if (configA.retaliationDamageHalve) {
-                    bDefense = bDefense - 50;
+                    damageRate = damageRate - 50;
                 }
             }
         }
         if (configB.undead) {
             if (configA.undeadDamageDouble || Spirits()) {
-                bDefense += 50;
+                damageRate += 50;
             } else if (Night()) {
-                bDefense -= 50;
+                damageRate -= 50;
             }
         }
         if (isLucky) {
             //生效，此值可以扩展
-            bDefense += 100;
+            damageRate += 100;
         }
         if (Tired()) {
-            bDefense -= 50;
+            damageRate -= 50;
         }
         if (Strong()) {
-            bDefense += 50;
+            damageRate += 50;
         }
         if (attacker.camp == Camp.棋手1) {
-            bDefense += GetMapHardOffsetNum();
+            damageRate += GetMapHardOffsetNum();
         }
         if (beAttacker.camp == Camp.棋手1) {
-            bDefense -= GetMapHardOffsetNum();
+            damageRate -= GetMapHardOffsetNum();
         }
 
         int valD = GetRoundDamage() - 1;
-        bDefense += valD * 100;
+        damageRate += valD * 100;
         int min = 10;
         int max = 500;
         if (bAttack < min) {
@@ -4644,14 +4644,14 @@ public class UserData : BaseData {
         if (bAttack > max) {
             bAttack = max;
         }
-        if (bDefense < 10) {
-            bDefense = 10;
+        if (damageRate < 10) {
+            damageRate = 10;
         }
         double value = damage * bAttack / 100f;
         if (value <= 0) {
             value = 1;
         }
-        damage = (int)(value * bDefense / 100);
+        damage = (int)(value * damageRate / 100);
         if (damage <= 0) {
             damage = 1;
         }
@@ -4770,8 +4770,7 @@ public class UserData : BaseData {
         if (config.kinds.Length > 2) {
             magicType = config.kinds[2];
         }
-        damage = GetMagicDamage(mapTable.hero, magicType, damage);
-        return damage;
+        return GetMagicDamage(mapTable.hero, magicType, damage);
     }
 
     /// <summary>
@@ -5090,7 +5089,7 @@ public class UserData : BaseData {
                 int value = magic * magicConfig.value;
                 value = GetMagicDamage(hero, elementKind, value);
                 //中心，左1，右1，左2，右2
-                int[] minDamage = new int[] { value, value / 2, value / 2, value / 8, value / 8 };
+                int[] tileDamages = new int[] { value, value / 2, value / 2, value / 8, value / 8 };
                 int[] tileIds = new int[] {
                     tileId,
                     DataManager.userData.GetRoundTile(tileId,-1,0),
@@ -5103,7 +5102,7 @@ public class UserData : BaseData {
                     int id = tileIds[i];
                     if (id != -1 && tileMaps.ContainsKey(id)) {
                         if (tileMaps[id].camp != hero.camp) {
-                            DamageMagic(magicId, -minDamage[i], elementKind, tileMaps[id]);
+                            DamageMagic(magicId, -tileDamages[i], elementKind, tileMaps[id]);
                         }
                     }
                 }
@@ -5399,7 +5398,7 @@ public class UserData : BaseData {
     //计算魔法回合数
     private int GetRound(int magicId, int magic) {
         MagicSysConfig config = DataManager.gameConfig.GetMagicSysConfigBySysId(magicId);
-        int round = (int)(magic / config.level);
+        int round = magic / config.level;
         if (round <= 0) {
             round = 1;
         } else if (round > 5) { //最大魔法回合数是5
@@ -5485,7 +5484,7 @@ public class UserData : BaseData {
         bool result = false;
         if (DataManager.gameConfig.GetSoliderConfigBySysId(soliderInfo.sysId).resist) {
             SkillSysConfig config = DataManager.gameConfig.GetSkillConfigBySysId(121);
-            result = (UnityEngine.Random.Range(1, 101) <= config.value) ? true : false;
+            result = UnityEngine.Random.Range(1, 101) <= config.value;
             if (result) {
                 EventCenter.Broadcast(GameEvent.FightAttackBeforeInfo, GetAttackInfo(soliderInfo.standId, 0, MyStatus.抵抗));
             }
@@ -5550,18 +5549,18 @@ public class UserData : BaseData {
     public int FightGetExp() {
         int value = 0;
         List<SoliderInfo_Fight> soliders = fightTable.soliders2;
-        int dieNum = 0;
+        int killedPower = 0;
         soliders.ForEach(s => {
             int num = s.totalNum - s.num;
             if (num > 0) {
                 SoliderSysConfig config = DataManager.gameConfig.GetSoliderConfigBySysId(s.sysId);
                 //战力
                 int power = GetSoliderPower(GetSoliderMaxHP(s), GetSoliderAttack(s), GetSoliderDef(s), GetSoliderDamageMin(s), GetSoliderDamageMax(s));
-                dieNum += power * num;
+                killedPower += power * num;
             }
         });
-        if (dieNum > 0) {
-            value = dieNum / 10 + 1;
+        if (killedPower > 0) {
+            value = killedPower / 10 + 1;
         }
         value = GetExp(value);
         return value;
@@ -5573,7 +5572,7 @@ public class UserData : BaseData {
     /// <param name="gate"></param>
     /// <returns></returns>
     public int GetRebelWinDiamond(int gate) {
-        return (int)(gate / 10) * 5;
+        return gate / 10 * 5;
     }
 
     /// <summary>
@@ -5821,14 +5820,13 @@ public class UserData : BaseData {
 
     //毕业说明
     public string GetGraduate() {
-        string desc = "[size=60][color=#" + "D9C921" + "]毕业说明[/color][/size]"
+        return "[size=60][color=#" + "D9C921" + "]毕业说明[/color][/size]"
             + "\n" + "1.允许从30关进入游戏"
             + "\n" + "2.保留30关全部英雄数据"
             + "\n" + "3.保留30关部分地图数据"
             + "\n" + "(铜钱、金矿、天数、飞毛腿等级)"
             + "\n" + "4.每个英雄毕业数据均独立"
             + "\n" + "5.再次通过30关将替换当前数据";
-        return desc;
     }
 
     //能源10关部分价格
@@ -5837,8 +5835,7 @@ public class UserData : BaseData {
     }
 
     public string GetEnergyDesc() {
-        string desc = string.Format("[size=60][color=#{0}]如何获取[/color][/size]\n1.能源在第31关开始出现\n2.[color=#{1}]完美探索[/color]地图可获得[color=#{2}]1点[/color]能源\n(探索地图上的全部事件)\n3.到达第40、50、60...关以此类推\n均可获得[color=#{3}]{4}点[/color]能源加上前10层达成\n的[color=#{5}]完美探索[/color]次数[color=#{6}]x1[/color]的能源数", "D9C921", "FD3FEA", "02E702", "02E702", GetEnergyByGate10(), "FD3FEA", "02E702");
-        return desc;
+        return string.Format("[size=60][color=#{0}]如何获取[/color][/size]\n1.能源在第31关开始出现\n2.[color=#{1}]完美探索[/color]地图可获得[color=#{2}]1点[/color]能源\n(探索地图上的全部事件)\n3.到达第40、50、60...关以此类推\n均可获得[color=#{3}]{4}点[/color]能源加上前10层达成\n的[color=#{5}]完美探索[/color]次数[color=#{6}]x1[/color]的能源数", "D9C921", "FD3FEA", "02E702", "02E702", GetEnergyByGate10(), "FD3FEA", "02E702");
     }
 
     /// <summary>

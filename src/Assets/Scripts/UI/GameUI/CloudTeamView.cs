@@ -55,9 +55,9 @@ public class CloudTeamView : BaseView
 
 	private void OnSoliderSiteChange(int site)
 	{
-		int sysId = heroTable.sites[site];
-		var forgListIndex = cloudTeams.Length - 6 - site;
+		int soliderId = heroTable.sites[site];
+		var index = cloudTeams.Length - 6 - site;
 
-		cloudTeams[forgListIndex].FreshSoliderInfo(this.heroTable, sysId);
+		cloudTeams[index].FreshSoliderInfo(this.heroTable, soliderId);
 	}
 }

@@ -27,7 +27,7 @@ public class ContractView : BaseView
 		}
 
 		contracts[29].BindSelect();
-		contracts[25].BingReturn();
+		contracts[25].BindReturn();
 	}
 
 	public override void SetData<T1, T2>(T1 arg1, T2 arg2)

@@ -64,7 +64,7 @@ public class DivMenuView : BaseView
 
 		// 设置page显示
 		var listCount = DataManager.gameConfig.gameEventSysList.Count;
-		var pageAmout = (int)(listCount / 13) + 1; // 分页总数
+		var pageAmout = listCount / 13 + 1; // 分页总数
 		if (listCount % 13 == 0)
         {
 			pageAmout -= 1;

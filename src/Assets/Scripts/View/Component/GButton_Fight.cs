@@ -188,7 +188,7 @@ public partial class GButton_Fight : GButton
         }
     }
 
-    public void BingSurrender()
+    public void BindSurrender()
     {
         touchable = true;
         _titleObject.visible = true;

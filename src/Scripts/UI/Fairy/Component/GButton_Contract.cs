@@ -204,7 +204,7 @@ public class GButton_Contract : GButton
     /// <summary>
     /// 绑定返回。
     /// </summary>
-    public void BingReturn()
+    public void BindReturn()
     {
         touchable = true;
         titleGTextField.text = UIManager.SetTextStyle_60_36("返回", "继续游戏", UIManager.Color_Orange, UIManager.Color_White);

@@ -74,9 +74,9 @@ public class GButton_TalentGet : GButton
         titleGTextField.visible = true;
         this.touchable = true;
         TalentSysConfig config = DataManager.gameConfig.GetTalentSysConfigBySysId(talentSysId);
-        string path = DataManager.gameConfig.GetTalentDesc(talentLevel);
+        string levelDesc = DataManager.gameConfig.GetTalentDesc(talentLevel);
         string color = DataManager.gameConfig.GetTalentLevelColor(level);
-        titleGTextField.text = UIManager.SetTextStyle_36_60(config.name, path, "D9C921", color, "", "FFFFFF", "", "FFFFFF");
+        titleGTextField.text = UIManager.SetTextStyle_36_60(config.name, levelDesc, "D9C921", color, "", "FFFFFF", "", "FFFFFF");
         this.onClick.Add(OnDesc);
         HideShakeGLabel();
         showTransition.Play(() =>
@@ -177,9 +177,9 @@ public class GButton_TalentGet : GButton
             DataManager.UpTalent(talent);
             int talentLevel = selectedTalent.GetTalentLevel();
             TalentSysConfig config = DataManager.gameConfig.GetTalentSysConfigBySysId(talent);
-            string path = DataManager.gameConfig.GetTalentDesc(talentLevel);
+            string levelDesc = DataManager.gameConfig.GetTalentDesc(talentLevel);
             string color = DataManager.gameConfig.GetTalentLevelColor(talentLevel);
-            MonoSingleton<UIManager>.Instance.ShowPopup("已习得[color=#" + color + "]" + path + "[/color][color=#D9C921]" + config.name + "[/color]", this, false);
+            MonoSingleton<UIManager>.Instance.ShowPopup("已习得[color=#" + color + "]" + levelDesc + "[/color][color=#D9C921]" + config.name + "[/color]", this, false);
 
             if (DataManager.userData.GetHeroTalentPoint() > 0)
             {

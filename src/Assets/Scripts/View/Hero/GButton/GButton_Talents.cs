@@ -31,9 +31,9 @@ public class GButton_Talents : GButton
         titleGTextField.visible = true;
         this.touchable = true;
         TalentSysConfig config = DataManager.gameConfig.GetTalentSysConfigBySysId(talentSysId);
-        string path = DataManager.gameConfig.GetTalentDesc(talentLevel);
+        string levelDesc = DataManager.gameConfig.GetTalentDesc(talentLevel);
         string color = DataManager.gameConfig.GetTalentLevelColor(level);
-        titleGTextField.text = UIManager.SetTextStyle_48_48(config.name, path, "D9C921", color, "", "FFFFFF", "", "FFFFFF");
+        titleGTextField.text = UIManager.SetTextStyle_48_48(config.name, levelDesc, "D9C921", color, "", "FFFFFF", "", "FFFFFF");
         this.onClick.Add(OnDesc);
     }
 

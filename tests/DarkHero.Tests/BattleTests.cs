@@ -7,7 +7,7 @@ namespace DarkHero.Tests
 {
     using static Session;
 
-    /// <summary>Battles (J22–J27) and the damage, retaliation and morale rules of UserData they rest on.</summary>
+    /// <summary>Battles and the damage, retaliation and morale rules of UserData they rest on.</summary>
     public class BattleTests
     {
         // seed 1, 钟馗 (easy): the first map is not rotated; the 仙童 group on tile 13 is reached through the coins on 18
@@ -47,7 +47,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J22_PrepareABattle_TheJinYiWeiTalentRevealsTheEnemy()
+        public void PrepareABattle_TheJinYiWeiTalentRevealsTheEnemy()
         {
             using var s = EasyRun();
             string array = Do(s, ToFight + "|screen");
@@ -74,7 +74,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J23_Fight_MoveStandLookAndResumeWithTheRoundBonus()
+        public void Fight_MoveStandLookAndResumeWithTheRoundBonus()
         {
             string folder;
             using (var s = EasyRun())
@@ -115,7 +115,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J24_CastSpells_DayBansTooLittleManaATargetedAndAnAreaSpell()
+        public void CastSpells_DayBansTooLittleManaATargetedAndAnAreaSpell()
         {
             using var s = EasyRun();
             s.Call("DataManager", "GetMagic", new string[0], 203);
@@ -155,7 +155,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J25_TheResult_ASurrenderIsALossAWinGivesExpAndLevelsUp()
+        public void TheResult_ASurrenderIsALossAWinGivesExpAndLevelsUp()
         {
             using var s = EasyRun();
             string give = Do(s, Start + "|click Fight/tile/25|screen|click Button_ConfirmWindow|wait 3|screen");
@@ -183,7 +183,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J26_ReviveOnceAfterADefeatOrGiveUp()
+        public void ReviveOnceAfterADefeatOrGiveUp()
         {
             string copy = Session.NewFolder(), folder;
             using (var s = EasyRun())
@@ -221,7 +221,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J27_EndTheJourneyAndSeeTheRunStatistics()
+        public void EndTheJourneyAndSeeTheRunStatistics()
         {
             using var s = EasyRun();
             Do(s, Start + "|click Fight/tile/18|click Fight/tile/17|wait 5|click Report/close|wait 1");

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
-    /// <summary>The hero hut and the hero screens (J5–J8), gift codes (J33) and the top bar (J36–J38).</summary>
+    /// <summary>The hero hut and the hero screens, gift codes and the top bar.</summary>
     public class HeroScreenTests
     {
         static Session Enter(string folder = null)
@@ -19,7 +19,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J5_FirstEntryCreatesTheFivePresetHeroesOnce()
+        public void FirstEntryCreatesTheFivePresetHeroesOnce()
         {
             string folder;
             using (var s = Enter())
@@ -40,7 +40,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J6_HeroScreensTalentsSpellsTreasuresAndPaging()
+        public void HeroScreensTalentsSpellsTreasuresAndPaging()
         {
             using var s = Enter();
             string hero = s.Run("click Heros/hero/0", "screen");
@@ -67,7 +67,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J7_UnlockNezhaWithTheJadeOfAGiftCode()
+        public void UnlockNezhaWithTheJadeOfAGiftCode()
         {
             using var s = Enter();
             s.Run("click Heros/hero/26", "type Input/text JADE2026", "click Input/get", "click Input/close");
@@ -88,7 +88,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J8_TwoSitesSwapAndStaySwapped()
+        public void TwoSitesSwapAndStaySwapped()
         {
             using var s = Enter();
             s.Run("click Heros/hero/0", "click Hero/solider/27");
@@ -103,7 +103,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J33_GiftCodesAndTheirChecks()
+        public void GiftCodesAndTheirChecks()
         {
             using var s = Enter();
             s.Run("click Heros/hero/26");
@@ -117,7 +117,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J36_MusicMuteIsKeptAcrossARestart()
+        public void MusicMuteIsKeptAcrossARestart()
         {
             using var s = Enter();
             string muted = s.Run("click Common/music", "wait 1.2", "screen");
@@ -135,7 +135,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J37_AutoBattleAndSpeedCycleAndAreSaved()
+        public void AutoBattleAndSpeedCycleAndAreSaved()
         {
             using var s = Enter();
             Assert.Contains("auto (grayed)", s.Screen());
@@ -155,7 +155,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J38_AsideLogAndTheEasyAndHardBuffChips()
+        public void AsideLogAndTheEasyAndHardBuffChips()
         {
             using var s = Enter();
             Assert.DoesNotContain("buff0", s.Screen());

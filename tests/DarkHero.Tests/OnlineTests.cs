@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
-    /// <summary>The online parts: login and ban (J4), ranking (J31), rename (J32), ads (J35), error reports (B1).</summary>
+    /// <summary>The online parts: login and ban, ranking, rename, ads, error reports.</summary>
     public class OnlineTests : IDisposable
     {
         readonly GameServer.Server server = new GameServer.Server();
@@ -24,7 +24,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J4_TheHutLogsInAndABannedRoleSeesDisableView()
+        public void TheHutLogsInAndABannedRoleSeesDisableView()
         {
             var first = new Session();
             string screen = first.Run("click Login/enter", "wait 2", "screen");
@@ -55,7 +55,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J31_RankListsHoldTheUploadedValuesAndARowOpensThatHero()
+        public void RankListsHoldTheUploadedValuesAndARowOpensThatHero()
         {
             using var s = HardRunEnded("王五", true);
             string power = Regex.Match(s.Screen(), @"困难·最高战力更新至\((\d+)\)").Groups[1].Value;
@@ -76,7 +76,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J31_ARowWithoutAnUploadedHeroAndARankBeyondTheListShowMessages()
+        public void ARowWithoutAnUploadedHeroAndARankBeyondTheListShowMessages()
         {
             using (var other = HardRunEnded("赵六", false))
                 other.Run("click Heros/hero/27", "wait 1");
@@ -92,7 +92,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J32_RenameOnceAndAnEmptyNameIsRefused()
+        public void RenameOnceAndAnEmptyNameIsRefused()
         {
             var s = new Session();
             string screen = s.Run("click Login/enter", "wait 2", "click Heros/hero/27", "wait 1", "screen");
@@ -114,7 +114,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J35_JadeAdThenCountdownAndTheGoldAdDuringARun()
+        public void JadeAdThenCountdownAndTheGoldAdDuringARun()
         {
             using var s = new Session();
             string screen = s.Run("click Login/enter", "wait 2", "click Common/diamond", "screen");
@@ -140,7 +140,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void B1_ErrorsAndExceptionsMakeDebugRowsOtherLogsDoNot()
+        public void ErrorsAndExceptionsMakeDebugRowsOtherLogsDoNot()
         {
             using var s = new Session();
             s.Run("click Login/enter", "wait 1");

@@ -2,11 +2,11 @@ using Xunit;
 
 namespace DarkHero.Tests
 {
-    /// <summary>J1–J3: the program's start, entering the game, quitting.</summary>
+    /// <summary>The program's start, entering the game, quitting.</summary>
     public class PlayerTests
     {
         [Fact]
-        public void J1_LaunchShowsTheLoginScreen()
+        public void LaunchShowsTheLoginScreen()
         {
             using var s = new Session();
             string screen = s.Screen();
@@ -14,7 +14,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J2_EnterShowsTheTopBarAndTheHeroHutAndSavesSurviveARestart()
+        public void EnterShowsTheTopBarAndTheHeroHutAndSavesSurviveARestart()
         {
             var first = new Session();
             first.Run("click Login/enter", "wait 2");
@@ -33,7 +33,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J3_QuitFromTheLoginScreenAndFromTheTopBarAfterItsConfirm()
+        public void QuitFromTheLoginScreenAndFromTheTopBarAfterItsConfirm()
         {
             using (var s = new Session())
             {

@@ -8,7 +8,7 @@ namespace DarkHero.Tests
 {
     using static Session;
 
-    /// <summary>Progress jobs: exile (J28), beard hero (J29), statistics (J30), science (J34).</summary>
+    /// <summary>Progress: exile, beard hero, statistics, science.</summary>
     public class ProgressTests
     {
         static object Map(Session s) { return s.Table("MapTable"); }
@@ -63,7 +63,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J28_TheExileAtHardGate30IsWoundedThenBeatenForJade()
+        public void TheExileAtHardGate30IsWoundedThenBeatenForJade()
         {
             using var s = new Session();
             Assert.Contains("Label_Popup: 强敌流放者已在第30关出现 | 请英雄大大前往击败 | (悬赏:奖励15玉石)", s.Run("click Login/enter", "wait 2", "click Heros/hero/25", "screen"));
@@ -92,7 +92,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J29_TheBeardHeroFromGate11GivesHisTreasure()
+        public void TheBeardHeroFromGate11GivesHisTreasure()
         {
             using var s = new Session();
             s.Run("click Login/enter", "wait 2", "click Heros/hero/0", "wait 0.5", "click Hero/solider/29", "wait 2");
@@ -112,7 +112,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J30_StatisticsShowBestAndTotalsAndTheBestHero()
+        public void StatisticsShowBestAndTotalsAndTheBestHero()
         {
             using var s = new Session();
             string screen = s.Run("click Login/enter", "wait 2", "click Heros/hero/28", "wait 0.5", "click ReportData/reportData/0", "screen");
@@ -137,7 +137,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J30_TheHardBestHeroIsKeptAfterARestart()
+        public void TheHardBestHeroIsKeptAfterARestart()
         {
             var s = OnlineTests.HardRunEnded("王五", true);
             s.Dispose();
@@ -149,7 +149,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J34_ScienceUnlocksAtHardGate30AndUpgradesWithEnergy()
+        public void ScienceUnlocksAtHardGate30AndUpgradesWithEnergy()
         {
             using var s = new Session();
             Assert.Contains("Label_Popup: 到达困难第31关解锁", s.Run("click Login/enter", "wait 2", "click Heros/hero/29", "screen"));

@@ -5,7 +5,7 @@ namespace DarkHero.Tests
 {
     using static Session;
 
-    /// <summary>The screens of a run: contract, tavern, treasure house, talents, soldiers, 10× draw, mana (J15–J21).</summary>
+    /// <summary>The screens of a run: contract, tavern, treasure house, talents, soldiers, 10× draw, mana.</summary>
     public class RunScreenTests
     {
         static Session CustomRun()
@@ -45,7 +45,7 @@ namespace DarkHero.Tests
         static int Gold(string screen) => int.Parse(Regex.Match(screen, @"gold: (\d+)").Groups[1].Value);
 
         [Fact]
-        public void J15_PickTroopsAtContractTiles()
+        public void PickTroopsAtContractTiles()
         {
             using var s = CustomRun();
             string tile = Item(s.Screen(), "二级契约");
@@ -70,7 +70,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J16_HireMercenariesAndRefreshTheTavern()
+        public void HireMercenariesAndRefreshTheTavern()
         {
             using var s = EasyRun();
             Reach(s, "酒馆", "酒楼", gold: 100000);
@@ -119,7 +119,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J17_OpenTwoBoxesAtTheTreasureHouse()
+        public void OpenTwoBoxesAtTheTreasureHouse()
         {
             using var s = EasyRun();
             string tile = Reach(s, "藏宝阁", "藏宝阁");
@@ -158,7 +158,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J18_RerollAndLearnATalent()
+        public void RerollAndLearnATalent()
         {
             using var s = CustomRun();
             string screen = s.Run("click BigMap/tile/29", "wait 1", "screen");
@@ -185,7 +185,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J19_UpgradeSoldiersAndDismissAMercenary()
+        public void UpgradeSoldiersAndDismissAMercenary()
         {
             using var s = EasyRun();
             Reach(s, "酒馆", "酒楼", gold: 100000);
@@ -223,7 +223,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J20_DrawTenTroopsForJadeOrGold()
+        public void DrawTenTroopsForJadeOrGold()
         {
             using var s = EasyRun();
             string screen = s.Run("click BigMap/tile/29", "wait 1", "screen");
@@ -263,7 +263,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J21_RefillMana()
+        public void RefillMana()
         {
             using var s = CustomRun();
             // 知识 raises the maximum (10 per point): learning it leaves the mana below the maximum

@@ -6,7 +6,7 @@ namespace DarkHero.Tests
 {
     using static Session;
 
-    /// <summary>Runs and the map: start/continue/restart (J9, J10), explore (J11), new day (J12), next area (J13), rebirth (J14), tutorial (J39), play time (B2), resume (B3).</summary>
+    /// <summary>Runs and the map: start/continue/restart, explore, new day, next area, rebirth, tutorial, play time, resume.</summary>
     public class RunTests
     {
         static readonly string[] none = new string[0];
@@ -94,7 +94,7 @@ namespace DarkHero.Tests
         static string Gold(string screen) { return Regex.Match(screen, @"gold: \d+").Value; }
 
         [Fact]
-        public void J9_StartContinueAndRestartRunsWithPresetHeroes()
+        public void StartContinueAndRestartRunsWithPresetHeroes()
         {
             using var s = EasyRun();
             string screen = s.Screen();
@@ -135,7 +135,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J10_CreateContinueAndRestartACustomHeroRun()
+        public void CreateContinueAndRestartACustomHeroRun()
         {
             using var s = new Session();
             s.Run("click Login/enter", "wait 2", "click Heros/hero/5", "wait 1");
@@ -172,7 +172,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J11_ExploreTilesForGoldReinforcementsAndAPerfectMap()
+        public void ExploreTilesForGoldReinforcementsAndAPerfectMap()
         {
             using var s = EasyRun();
             string screen = s.Run("click BigMap/tile/" + Item(s.Screen(), "铜钱"), "wait 0.5", "screen");
@@ -204,7 +204,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J12_NewDaysBringLuckMobilityAndIncome()
+        public void NewDaysBringLuckMobilityAndIncome()
         {
             using var s = EasyRun();
             string screen = Explore(s, "\nNewDay\n");
@@ -235,7 +235,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J13_TheEntranceLeadsToTheNextAreaOfEachFamily()
+        public void TheEntranceLeadsToTheNextAreaOfEachFamily()
         {
             using var s = EasyRun();
             string screen = Enter(s, ProbeAll(s));
@@ -254,7 +254,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J14_RebirthThroughTheGateOfMap510()
+        public void RebirthThroughTheGateOfMap510()
         {
             using var s = EasyRun();
             // Map_510 is one of the ten drawn for gates 26-29: new runs until it comes up
@@ -289,7 +289,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void J39_TheTutorialLeadsThroughTheFirstRunAndBattle()
+        public void TheTutorialLeadsThroughTheFirstRunAndBattle()
         {
             using var s = new Session();
             Assert.Contains("Label_Popup: 选择英雄钟馗", s.Run("click Login/enter", "wait 2", "screen"));
@@ -318,7 +318,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void B2_PlayTimeIsRecordedAcrossARestart()
+        public void PlayTimeIsRecordedAcrossARestart()
         {
             string folder;
             using (var s = EasyRun())
@@ -333,7 +333,7 @@ namespace DarkHero.Tests
         }
 
         [Fact]
-        public void B3_ARunAndABattleResumeAfterARestart()
+        public void ARunAndABattleResumeAfterARestart()
         {
             string folder, gold;
             using (var s = EasyRun())

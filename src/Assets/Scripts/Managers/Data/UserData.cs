@@ -5529,16 +5529,16 @@ public class UserData : BaseData {
     public List<Vector2Int> GetReportRes() {
         List<Vector2Int> list = new List<Vector2Int>();
         if (fightTable.getExp > 0) {
-            list.Add(new Vector2Int(3, fightTable.getExp)); //经验
+            list.Add(new Vector2Int(BigMapView.getExp, fightTable.getExp)); //经验
         }
         if (fightTable.getGold > 0) {
-            list.Add(new Vector2Int(1, fightTable.getGold)); //铜钱
+            list.Add(new Vector2Int(BigMapView.getGold, fightTable.getGold)); //铜钱
         }
         if (fightTable.getDiamond > 0) {
-            list.Add(new Vector2Int(4, fightTable.getDiamond)); //钻石
+            list.Add(new Vector2Int(BigMapView.getDiamond, fightTable.getDiamond)); //钻石
         }
         if (fightTable.getTreasureId > 0) {
-            list.Add(new Vector2Int(5, fightTable.getTreasureId)); //神器
+            list.Add(new Vector2Int(BigMapView.getTreasure, fightTable.getTreasureId)); //神器
         }
         return list;
     }
